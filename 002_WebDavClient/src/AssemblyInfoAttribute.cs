@@ -1,0 +1,12 @@
+using System;
+
+namespace WebDavClient
+{
+    class AssemblyInfoAttribute : Attribute
+    {
+        public AssemblyInfoAttribute(string str)
+        {
+            
+        }
+    }
+}
