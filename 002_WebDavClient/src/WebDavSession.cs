@@ -55,16 +55,16 @@ namespace WebDavClient
                 requestUri = requestUri.Replace(@"\", @"/");
                 requestUri = (this.useSsl ? "https://" : "http://") + requestUri;
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(requestUri);
-                // Stored without a trailing slash so that ListFolderAsync can tell the folder's
-                // own entry apart from its children; it is shared state, so only one request per
-                // session should be running at a time.
-                this.requestedUrl = request.RequestUri.AbsoluteUri.TrimEnd('/');
-                request.Headers["Authorization"] = this.host + ":" + this.port;
+                // Stored with its port, even the scheme's default one, and without a trailing
+                // slash so that ListFolderAsync can tell the folder's own entry apart from its
+                // children; it is shared state, so only one request per session should be running
+                // at a time.
+                this.requestedUrl = request.RequestUri.GetComponents(UriComponents.HttpRequestUrl | UriComponents.StrongPort, UriFormat.UriEscaped).TrimEnd('/');
                 request.Credentials = new NetworkCredential(this.userName, this.password);
                 request.Method = method;
                 request.AllowReadStreamBuffering = allowBuffering;
                 // Depth 1 is sent by default on every request. Entries in the headers argument are
-                // applied afterwards and override it.
+                // applied afterwards and override it (MOVE and COPY take only infinity).
                 request.Headers["Depth"] = "1";
                 if (headers != null)
                 {
@@ -380,14 +380,16 @@ namespace WebDavClient
                 destination = destination.TrimStart(new[] { '/' });
                 destination = this.EscapePathSegments(destination);
                 // The Destination header must be an absolute URI under the same root, so it is
-                // built the same way as the request URI.
+                // built the same way as the request URI, with a default port left out as the Host
+                // header leaves it out.
                 var destinationHeader = string.Format("{0}:{1}/{2}/{3}", this.host, this.port, this.rootPath, destination);
                 destinationHeader = destinationHeader.Replace(@"\", @"/");
-                destinationHeader = (this.useSsl ? "https://" : "http://") + destinationHeader;
+                destinationHeader = new Uri((this.useSsl ? "https://" : "http://") + destinationHeader).AbsoluteUri;
                 var headers = new Dictionary<string, string>()
                 {
                     { "Destination", destinationHeader },
-                    {"Overwrite", "T"}
+                    {"Overwrite", "T"},
+                    {"Depth", "infinity"}
                 };
                 await this.SendRequestAsync(null, "MOVE", url, headers, true, null);
             }
@@ -412,11 +414,12 @@ namespace WebDavClient
                 destination = this.EscapePathSegments(destination);
                 var destinationHeader = string.Format("{0}:{1}/{2}/{3}", this.host, this.port, this.rootPath, destination);
                 destinationHeader = destinationHeader.Replace(@"\", @"/");
-                destinationHeader = (this.useSsl ? "https://" : "http://") + destinationHeader;
+                destinationHeader = new Uri((this.useSsl ? "https://" : "http://") + destinationHeader).AbsoluteUri;
                 var headers = new Dictionary<string, string>()
                 {
                     { "Destination", destinationHeader },
-                    {"Overwrite", "T"}
+                    {"Overwrite", "T"},
+                    {"Depth", "infinity"}
                 };
                 await this.SendRequestAsync(null, "COPY", url, headers, true, null);
             }
