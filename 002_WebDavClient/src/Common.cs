@@ -112,11 +112,11 @@ namespace WebDavClient
 
 namespace WebDavClient
 {
-    sealed class EmbeddedStringReader {
+    sealed class ResourceStrings {
 
         internal static byte[] data;
 
-        static EmbeddedStringReader() {
+        static ResourceStrings() {
             if (data == null)
             {
                 string resourceName = ("V2ViRGF2TGliJA==");
@@ -132,7 +132,7 @@ namespace WebDavClient
         /// Same length prefix as CopyBytes. The length counts bytes of UTF-16 text, so it is twice
         /// the character count.
         /// </summary>
-        internal static string ReadString(Int32 offset)
+        internal static string GetString(Int32 offset)
         {
             Int32 length = 0;
             if ((data[offset] & 0x80) == 0x00) {

@@ -18,7 +18,7 @@ namespace Connections
 				byte[] array = Convert.FromBase64String(text);
 				text = Encoding.UTF8.GetString(array, 0, array.Length);
 				System.IO.Stream manifestResourceStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(text);
-				embeddedData = ResourceDecoder.ReadEncodedResource(97L, manifestResourceStream);
+				embeddedData = ResourceDecoder.DecodeStream(97L, manifestResourceStream);
 			}
 		}
 

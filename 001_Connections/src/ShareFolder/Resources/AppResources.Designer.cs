@@ -1349,5 +1349,122 @@ namespace ShareFolder.Resources {
                 return ResourceManager.GetString("VersionPivotItem", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Free space: {0} MB.
+        /// </summary>
+        public static string msgFreeSpace {
+            get {
+                return ResourceManager.GetString("msgFreeSpace", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please select the destination folder..
+        /// </summary>
+        public static string msgSelectFolder {
+            get {
+                return ResourceManager.GetString("msgSelectFolder", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {0} in progress....
+        /// </summary>
+        public static string workMsgText {
+            get {
+                return ResourceManager.GetString("workMsgText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Copying.
+        /// </summary>
+        public static string msgCopy {
+            get {
+                return ResourceManager.GetString("msgCopy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to OneDrive.
+        /// </summary>
+        public static string appTitleOneDrive {
+            get {
+                return ResourceManager.GetString("appTitleOneDrive", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to ...
+        /// </summary>
+        public static string BackUplabel {
+            get {
+                return ResourceManager.GetString("BackUplabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Name: {0} Size: {1} Date: {2}.
+        /// </summary>
+        public static string ViewInfoMsgText {
+            get {
+                return ResourceManager.GetString("ViewInfoMsgText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Image saved..
+        /// </summary>
+        public static string ImageSaved {
+            get {
+                return ResourceManager.GetString("ImageSaved", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The image could not be saved..
+        /// </summary>
+        public static string ImageSavedError {
+            get {
+                return ResourceManager.GetString("ImageSavedError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Loading....
+        /// </summary>
+        public static string LoadingMessage {
+            get {
+                return ResourceManager.GetString("LoadingMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to save to phone.
+        /// </summary>
+        public static string MenuOption_SaveToLocalMedia {
+            get {
+                return ResourceManager.GetString("MenuOption_SaveToLocalMedia", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to save to OneDrive.
+        /// </summary>
+        public static string MenuOption_SaveTosky {
+            get {
+                return ResourceManager.GetString("MenuOption_SaveTosky", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Please select an album..
+        /// </summary>
+        public static string PlaceHolderAlbums {
+            get {
+                return ResourceManager.GetString("PlaceHolderAlbums", resourceCulture);
+            }
+        }
     }
 }

@@ -1,0 +1,204 @@
+// Stand-in for the phone platform (Silverlight's System.Windows.Markup) and its XAML reader: it
+// builds the objects a view names, sets the attributes their classes have, wires event attributes
+// to the root's handlers and remembers x:Name for FindName. Unknown attributes are skipped.
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+
+namespace System.Windows.Markup
+{
+    public sealed class XmlLanguage
+    {
+        private XmlLanguage(string tag)
+        {
+            IetfLanguageTag = tag;
+        }
+
+        public string IetfLanguageTag { get; }
+
+        public static XmlLanguage GetLanguage(string ietfLanguageTag)
+        {
+            return new XmlLanguage(CultureInfo.GetCultureInfo(ietfLanguageTag).Name);
+        }
+    }
+
+    internal static class XamlLoader
+    {
+        private static readonly XNamespace X = "http://schemas.microsoft.com/winfx/2006/xaml";
+        private static readonly string[] PresentationNamespaces =
+        {
+            "System.Windows", "System.Windows.Controls", "System.Windows.Controls.Primitives", "System.Windows.Media",
+        };
+        private static readonly ConditionalWeakTable<object, Dictionary<string, object>> NameScopes = new ConditionalWeakTable<object, Dictionary<string, object>>();
+
+        /// <summary>The view is the component assembly's resource named by the path after ";component/".</summary>
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+            string location = resourceLocator.OriginalString;
+            string path = location.Substring(location.IndexOf(";component/", StringComparison.Ordinal) + ";component/".Length);
+            Assembly assembly = component.GetType().Assembly;
+            using (Stream stream = assembly.GetManifestResourceStream(path))
+            {
+                if (stream == null)
+                {
+                    throw new IOException("The view " + location + " is not in " + assembly.GetName().Name + ".");
+                }
+                Apply(component, XDocument.Load(stream).Root, component);
+            }
+        }
+
+        /// <summary>The x:Class a view of this assembly names, or null when there is no such view.</summary>
+        public static Type FindViewClass(Assembly assembly, string path)
+        {
+            using (Stream stream = assembly.GetManifestResourceStream(path.TrimStart('/')))
+            {
+                string name = stream == null ? null : (string)XDocument.Load(stream).Root.Attribute(X + "Class");
+                return name == null ? null : assembly.GetType(name, true);
+            }
+        }
+
+        public static object FindName(object root, string name)
+        {
+            return NameScopes.TryGetValue(root, out var names) && names.TryGetValue(name, out var element) ? element : null;
+        }
+
+        private static void Apply(object target, XElement element, object root)
+        {
+            foreach (XAttribute attribute in element.Attributes())
+            {
+                if (attribute.IsNamespaceDeclaration || attribute.Name.LocalName.Contains('.'))
+                {
+                    continue;
+                }
+                if (attribute.Name.Namespace == X || (attribute.Name.LocalName == "Name" && target is FrameworkElement))
+                {
+                    if (attribute.Name.LocalName == "Name")
+                    {
+                        NameScopes.GetOrCreateValue(root)[attribute.Value] = target;
+                        SetMember(target, "Name", attribute.Value, root);
+                    }
+                    continue;
+                }
+                SetMember(target, attribute.Name.LocalName, attribute.Value, root);
+            }
+            foreach (XElement child in element.Elements())
+            {
+                string localName = child.Name.LocalName;
+                int dot = localName.IndexOf('.');
+                if (dot < 0)
+                {
+                    AddContent(target, Create(child, root));
+                    continue;
+                }
+                PropertyInfo property = target.GetType().GetProperty(localName.Substring(dot + 1));
+                if (property == null)
+                {
+                    continue;
+                }
+                object current = property.GetValue(target);
+                foreach (XElement item in child.Elements())
+                {
+                    object value = Create(item, root);
+                    if (current is IDictionary dictionary)
+                    {
+                        dictionary[(object)(string)item.Attribute(X + "Key") ?? value.GetType()] = value;
+                    }
+                    else if (current is IList list)
+                    {
+                        list.Add(value);
+                    }
+                    else
+                    {
+                        property.SetValue(target, value);
+                    }
+                }
+            }
+        }
+
+        private static object Create(XElement element, object root)
+        {
+            object instance = Activator.CreateInstance(ResolveType(element.Name));
+            Apply(instance, element, root);
+            return instance;
+        }
+
+        private static void AddContent(object target, object content)
+        {
+            foreach (string name in new[] { "Children", "Items" })
+            {
+                if (target.GetType().GetProperty(name)?.GetValue(target) is IList list)
+                {
+                    list.Add(content);
+                    return;
+                }
+            }
+            foreach (string name in new[] { "Content", "Child" })
+            {
+                PropertyInfo property = target.GetType().GetProperty(name);
+                if (property != null)
+                {
+                    property.SetValue(target, content);
+                    return;
+                }
+            }
+        }
+
+        private static Type ResolveType(XName name)
+        {
+            string ns = name.NamespaceName;
+            IEnumerable<string> namespaces = ns.StartsWith("clr-namespace:", StringComparison.Ordinal)
+                ? new[] { ns.Substring("clr-namespace:".Length).Split(';')[0] }
+                : PresentationNamespaces;
+            foreach (string candidate in namespaces)
+            {
+                foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    Type type = assembly.GetType(candidate + "." + name.LocalName);
+                    if (type != null)
+                    {
+                        return type;
+                    }
+                }
+            }
+            throw new XamlParseException("Unknown element " + name + ".");
+        }
+
+        private static void SetMember(object target, string name, string value, object root)
+        {
+            EventInfo eventInfo = target.GetType().GetEvent(name);
+            if (eventInfo != null)
+            {
+                MethodInfo handler = root.GetType().GetMethod(value, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                eventInfo.AddEventHandler(target, Delegate.CreateDelegate(eventInfo.EventHandlerType, root, handler));
+                return;
+            }
+            PropertyInfo property = target.GetType().GetProperty(name);
+            if (property == null || !property.CanWrite || value.StartsWith("{", StringComparison.Ordinal))
+            {
+                return;
+            }
+            Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            object converted = type == typeof(string) || type == typeof(object) ? value
+                : type.IsEnum ? Enum.Parse(type, value)
+                : type == typeof(Uri) ? new Uri(value, UriKind.RelativeOrAbsolute)
+                : typeof(IConvertible).IsAssignableFrom(type) ? Convert.ChangeType(value, type, CultureInfo.InvariantCulture)
+                : null;
+            if (converted != null)
+            {
+                property.SetValue(target, converted);
+            }
+        }
+    }
+
+    public class XamlParseException : Exception
+    {
+        public XamlParseException(string message) : base(message)
+        {
+        }
+    }
+}
