@@ -59,9 +59,8 @@ namespace Connections
 
 		public void Save()
 		{
-			// CreateNew throws if the file already exists, so a second Save fails unless the file
-			// was removed first.
-			using (IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream("settingsP.xml", FileMode.CreateNew, IsolatedStorageFile.GetUserStoreForApplication()))
+			// Create replaces an existing file, so every Save writes the whole list anew.
+			using (IsolatedStorageFileStream isoStream = new IsolatedStorageFileStream("settingsP.xml", FileMode.Create, IsolatedStorageFile.GetUserStoreForApplication()))
 			{
 				XmlSerializer serializer = new XmlSerializer(typeof(ProviderConfig));
 				serializer.Serialize(isoStream, this);
