@@ -1,7 +1,10 @@
 // Stand-in for the phone platform (Microsoft.Phone): plain state, no rendering. The Marketplace
 // licence is an app-store stand-in: it answers as an unpaid, trial install.
 using System;
+using System.ComponentModel;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Microsoft.Phone.Shell;
 
 namespace Microsoft.Phone.Controls
 {
@@ -15,6 +18,37 @@ namespace Microsoft.Phone.Controls
 
     public class PhoneApplicationPage : Page
     {
+        public IApplicationBar ApplicationBar { get; set; }
+
+        public event EventHandler<CancelEventArgs> BackKeyPress;
+
+        /// <summary>The phone's back key: raises BackKeyPress, then OnBackKeyPress; true when neither cancelled.</summary>
+        public bool RaiseBackKeyPress()
+        {
+            CancelEventArgs e = new CancelEventArgs();
+            BackKeyPress?.Invoke(this, e);
+            OnBackKeyPress(e);
+            return !e.Cancel;
+        }
+
+        protected virtual void OnBackKeyPress(CancelEventArgs e)
+        {
+        }
+    }
+
+    public class Pivot : Selector
+    {
+    }
+
+    public class PivotItem : ContentControl
+    {
+        public object Header { get; set; }
+    }
+
+    /// <summary>The toolkit's long-press menu.</summary>
+    public class ContextMenu : ItemsControl
+    {
+        public bool IsOpen { get; set; }
     }
 }
 

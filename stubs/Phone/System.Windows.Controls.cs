@@ -1,26 +1,202 @@
 // Stand-in for the phone platform (Silverlight's System.Windows.Controls): plain state, no rendering.
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
+using System.Windows.Media;
 using System.Windows.Navigation;
 
 namespace System.Windows.Controls
 {
+    public enum Orientation { Vertical, Horizontal }
+
     public class Control : FrameworkElement
     {
+        public bool IsEnabled { get; set; } = true;
+
+        public Brush Background { get; set; }
+
+        /// <summary>Takes the focus: answers true, nothing else happens.</summary>
+        public bool Focus()
+        {
+            return true;
+        }
     }
 
     public class ContentControl : Control
     {
-        public object Content { get; set; }
+        private object content;
+
+        public object Content
+        {
+            get { return content; }
+            set { content = Adopt(this, value); }
+        }
     }
 
     public class UserControl : Control
     {
-        public UIElement Content { get; set; }
+        private UIElement content;
+
+        public UIElement Content
+        {
+            get { return content; }
+            set { content = Adopt(this, value); }
+        }
     }
+
+    /// <summary>A panel's children; each one added gets the panel as its parent.</summary>
+    public sealed class UIElementCollection : Collection<UIElement>
+    {
+        private readonly DependencyObject owner;
+
+        internal UIElementCollection(DependencyObject owner)
+        {
+            this.owner = owner;
+        }
+
+        protected override void InsertItem(int index, UIElement item)
+        {
+            base.InsertItem(index, FrameworkElement.Adopt(owner, item));
+        }
+
+        protected override void SetItem(int index, UIElement item)
+        {
+            base.SetItem(index, FrameworkElement.Adopt(owner, item));
+        }
+    }
+
+    public class Panel : FrameworkElement
+    {
+        public Panel()
+        {
+            Children = new UIElementCollection(this);
+        }
+
+        public UIElementCollection Children { get; }
+
+        public Brush Background { get; set; }
+    }
+
+    public class Grid : Panel
+    {
+        public static readonly DependencyProperty RowProperty = DependencyProperty.RegisterAttached("Row", typeof(int), typeof(Grid), new PropertyMetadata(0));
+
+        public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), new PropertyMetadata(0));
+
+        public List<RowDefinition> RowDefinitions { get; } = new List<RowDefinition>();
+
+        public List<ColumnDefinition> ColumnDefinitions { get; } = new List<ColumnDefinition>();
+    }
+
+    public class RowDefinition : DependencyObject
+    {
+        public GridLength Height { get; set; } = new GridLength(1, GridUnitType.Star);
+    }
+
+    public class ColumnDefinition : DependencyObject
+    {
+        public GridLength Width { get; set; } = new GridLength(1, GridUnitType.Star);
+    }
+
+    public class StackPanel : Panel
+    {
+        public Orientation Orientation { get; set; }
+    }
+
+    public class Canvas : Panel
+    {
+    }
+
+    public class TextBlock : FrameworkElement
+    {
+        public string Text { get; set; } = "";
+    }
+
+    public class TextBox : Control
+    {
+        public string Text { get; set; } = "";
+    }
+
+    public class PasswordBox : Control
+    {
+        public string Password { get; set; } = "";
+    }
+
+    public class Button : ButtonBase
+    {
+    }
+
+    public class CheckBox : ToggleButton
+    {
+    }
+
+    public class Image : FrameworkElement
+    {
+        public ImageSource Source { get; set; }
+    }
+
+    public class ProgressBar : RangeBase
+    {
+    }
+
+    public class ScrollViewer : ContentControl
+    {
+    }
+
+    /// <summary>Items holds the items added one by one; ItemsSource, when set, is what is shown.</summary>
+    public class ItemsControl : Control
+    {
+        public List<object> Items { get; } = new List<object>();
+
+        public IEnumerable ItemsSource { get; set; }
+
+        public DataTemplate ItemTemplate { get; set; }
+
+        /// <summary>The items shown: those of ItemsSource when it is set, else Items.</summary>
+        internal List<object> Shown
+        {
+            get { return ItemsSource?.Cast<object>().ToList() ?? Items; }
+        }
+    }
+
+    public class ListBox : Selector
+    {
+    }
+
+    public class SelectionChangedEventArgs : RoutedEventArgs
+    {
+        public SelectionChangedEventArgs(IList removedItems, IList addedItems)
+        {
+            RemovedItems = removedItems;
+            AddedItems = addedItems;
+        }
+
+        public IList AddedItems { get; }
+
+        public IList RemovedItems { get; }
+    }
+
+    public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
 
     public class Page : UserControl
     {
+        private NavigationService navigationService;
+
+        /// <summary>
+        /// Navigates the frame that shows this page (its parent, set when the frame shows it), or
+        /// else the application's root frame.
+        /// </summary>
+        public NavigationService NavigationService
+        {
+            get { return navigationService ??= new NavigationService(() => Parent as Frame ?? Application.Current?.RootVisual as Frame); }
+        }
+
+        /// <summary>The query of the URI the page was shown for, set by the frame before OnNavigatedTo.</summary>
+        public NavigationContext NavigationContext { get; internal set; } = new NavigationContext(null);
+
         protected virtual void OnNavigatedTo(NavigationEventArgs e)
         {
         }
@@ -109,6 +285,10 @@ namespace System.Windows.Controls
                 }
                 return false;
             }
+            if (page is Page shown)
+            {
+                shown.NavigationContext = new NavigationContext(source);
+            }
             NavigationEventArgs args = new NavigationEventArgs(page, source, mode);
             (Content as Page)?.RaiseNavigatedFrom(args);
             Content = page;
@@ -120,3 +300,80 @@ namespace System.Windows.Controls
     }
 }
 
+namespace System.Windows.Controls.Primitives
+{
+    public class ButtonBase : ContentControl
+    {
+        public event RoutedEventHandler Click;
+
+        public void RaiseClick()
+        {
+            Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+        }
+    }
+
+    public class ToggleButton : ButtonBase
+    {
+        private bool? isChecked = false;
+
+        /// <summary>Setting it to true raises Checked.</summary>
+        public bool? IsChecked
+        {
+            get { return isChecked; }
+            set
+            {
+                if (isChecked == value)
+                {
+                    return;
+                }
+                isChecked = value;
+                if (value == true)
+                {
+                    Checked?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
+                }
+            }
+        }
+
+        public event RoutedEventHandler Checked;
+    }
+
+    public abstract class RangeBase : Control
+    {
+        public double Minimum { get; set; }
+
+        public double Maximum { get; set; } = 1;
+
+        public double Value { get; set; }
+    }
+
+    /// <summary>Setting SelectedItem raises SelectionChanged when it changes.</summary>
+    public class Selector : ItemsControl
+    {
+        private object selectedItem;
+
+        public object SelectedItem
+        {
+            get { return selectedItem; }
+            set
+            {
+                if (Equals(selectedItem, value))
+                {
+                    return;
+                }
+                object old = selectedItem;
+                selectedItem = value;
+                SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(
+                    old == null ? new object[0] : new[] { old }, value == null ? new object[0] : new[] { value }));
+            }
+        }
+
+        /// <summary>The place of SelectedItem among the items shown (ItemsSource, else Items); -1 for none.</summary>
+        public int SelectedIndex
+        {
+            get { return selectedItem == null ? -1 : Shown.IndexOf(selectedItem); }
+            set { SelectedItem = value < 0 ? null : Shown[value]; }
+        }
+
+        public event SelectionChangedEventHandler SelectionChanged;
+    }
+}

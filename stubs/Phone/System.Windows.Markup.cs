@@ -1,6 +1,8 @@
 // Stand-in for the phone platform (Silverlight's System.Windows.Markup) and its XAML reader: it
 // builds the objects a view names, sets the attributes their classes have, wires event attributes
-// to the root's handlers and remembers x:Name for FindName. Unknown attributes are skipped.
+// to the root's handlers and remembers x:Name for FindName. Unknown attributes are skipped. An
+// attribute is converted to its property's type: enums, Uri, numbers ("Auto" is NaN), and the types
+// with a static Parse(string) (Thickness, GridLength, Brush).
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -98,6 +100,7 @@ namespace System.Windows.Markup
                 PropertyInfo property = target.GetType().GetProperty(localName.Substring(dot + 1));
                 if (property == null)
                 {
+                    SetAttached(target, child, root);
                     continue;
                 }
                 object current = property.GetValue(target);
@@ -117,6 +120,30 @@ namespace System.Windows.Markup
                         property.SetValue(target, value);
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// An attached property written as an element ("Owner.Property"): its value is built (so its
+        /// names and handlers are there) and given to the owner's static SetProperty, when it has one.
+        /// </summary>
+        private static void SetAttached(object target, XElement element, object root)
+        {
+            string[] parts = element.Name.LocalName.Split('.');
+            Type owner;
+            try
+            {
+                owner = ResolveType(element.Name.Namespace + parts[0]);
+            }
+            catch (XamlParseException)
+            {
+                return;
+            }
+            MethodInfo setter = owner.GetMethod("Set" + parts[1], BindingFlags.Public | BindingFlags.Static);
+            foreach (XElement item in element.Elements())
+            {
+                object value = Create(item, root);
+                setter?.Invoke(null, new[] { target, value });
             }
         }
 
@@ -183,10 +210,13 @@ namespace System.Windows.Markup
                 return;
             }
             Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+            MethodInfo parse = type.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static, new[] { typeof(string) });
             object converted = type == typeof(string) || type == typeof(object) ? value
                 : type.IsEnum ? Enum.Parse(type, value)
                 : type == typeof(Uri) ? new Uri(value, UriKind.RelativeOrAbsolute)
+                : type == typeof(double) && value == "Auto" ? double.NaN
                 : typeof(IConvertible).IsAssignableFrom(type) ? Convert.ChangeType(value, type, CultureInfo.InvariantCulture)
+                : parse != null && type.IsAssignableFrom(parse.ReturnType) ? parse.Invoke(null, new object[] { value })
                 : null;
             if (converted != null)
             {

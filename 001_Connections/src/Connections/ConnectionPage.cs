@@ -270,8 +270,8 @@ namespace Connections
                 {
                     // Both calls must succeed before the list is filled. If either one throws, the
                     // message is shown and the form comes back.
-                    await remoteProvider.CanConnect(HostTextBox.Text, UserNameTextBox.Text, PasswordInput.Password);
-                    var l = await remoteProvider.EnumerateServer();
+                    await remoteProvider.ConnectAsync(HostTextBox.Text, UserNameTextBox.Text, PasswordInput.Password);
+                    var l = await remoteProvider.GetVolumesAsync();
                     // Sorts the share names in place, in the list's default order, before they are
                     // bound for display.
                     l.Sort();

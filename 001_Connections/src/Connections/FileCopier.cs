@@ -413,8 +413,8 @@ namespace Connections {
                     {
                         // The folder is created before its contents are listed and copied into it,
                         // recursively.
-                        await this.destination.CreateNewDirectory(currentName);
-                        List<FileEntry2> folderItems = await this.source.GetSourceEntriesAsync(currentPath);
+                        await this.destination.CreateFolderAsync(currentName);
+                        List<FileEntry2> folderItems = await this.source.ListItemsAsync(currentPath, string.Empty);
                         // A false result from a subfolder, for cancellation or a missing target,
                         // stops the whole run.
                         if (!await this.Copy(folderItems, currentName, copyFlag, cancelToken, progress))
@@ -425,7 +425,7 @@ namespace Connections {
                     }
 
                     //copy files
-                    bool exists = await this.destination.Exists(currentName);
+                    bool exists = IsCounted(await this.destination.ListItemsAsync(targetPath, string.Empty), currentItem.FileName);
                     // copyFlag set by Yes to all is passed down into subfolders but only from the
                     // point it was chosen.
                     if (exists && copyFlag == false)
@@ -448,11 +448,11 @@ namespace Connections {
 
                     if (IsCut)
                     {
-                        await this.CopyEntry(currentPath, currentName, currentItem.Size, currentItem.DateModified, cancelToken, progress);
+                        await this.CopyEntry(currentPath, currentName, currentItem.FileSize, currentItem.LastWriteTime, cancelToken, progress);
                     }
                     else
                     {
-                        await this.ExportFile(currentPath, currentName, currentItem.Size, currentItem.DateModified, cancelToken, progress);
+                        await this.ExportFile(currentPath, currentName, currentItem.FileSize, currentItem.LastWriteTime, cancelToken, progress);
                     }
 
                     // The cancelled file is not counted, and false propagates up through every

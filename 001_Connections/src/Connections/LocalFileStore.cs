@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
@@ -383,6 +384,32 @@ namespace Connections
             StorageFile sourceFile = await Folder.GetFileAsync(System.IO.Path.GetFileName(oldName));
 
             await sourceFile.MoveAsync(Folder1, System.IO.Path.GetFileName(newName));
+        }
+    
+
+        public Task RenameAsync(string path, string newName)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<Stream> DownloadAsync(FileEntry2 file, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, bool isSeekable)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<Stream> DownloadAsync(string fileName, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, bool isSeekable)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task UploadAsync(string folder, string fileName, Stream data, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, long length)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task FlushCacheAsync()
+        {
+            return Task.CompletedTask;
         }
     }
 }

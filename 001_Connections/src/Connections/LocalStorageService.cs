@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -278,6 +279,32 @@ namespace Connections
         private static string GetFileName(StorageFile x)
         {
             return x.Name;
+        }
+    
+
+        public Task RenameAsync(string path, string newName)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<Stream> DownloadAsync(FileEntry2 file, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, bool isSeekable)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<Stream> DownloadAsync(string fileName, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, bool isSeekable)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task UploadAsync(string folder, string fileName, Stream data, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, long length)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task FlushCacheAsync()
+        {
+            return Task.CompletedTask;
         }
     }
 }

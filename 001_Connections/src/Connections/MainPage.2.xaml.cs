@@ -73,7 +73,7 @@ namespace Connections
 		}
         private void btnCut_Click(object sender, EventArgs e)
         {
-			this.clipboardManager.CopyCut(true);
+			this.clipboardManager.CopyToClipboard(true);
 		}
         private void FillPicturesCollection(int p_MaxItem)
         {

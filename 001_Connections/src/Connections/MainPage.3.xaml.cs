@@ -63,7 +63,7 @@ namespace Connections
 
         private async void pasteButton_Click(object sender, EventArgs e)
         {
-            await clipboardManager.PasteAsync(TitleText,
+            await clipboardManager.PasteFilesAsync(TitleText,
                 new EventHandler<DownloadProgress>(OnPasteProgressChanged),
                 new EventHandler<CopyProgressEventArgs>(OverallProgressChangedEvent));
         }
@@ -87,12 +87,12 @@ namespace Connections
                 // pivot, then clears the flag so the next visit only reloads.
                 if (App.NeedToReloadProviders)
                 {
-                    await clipboardManager.LoadContentAsync();
+                    await clipboardManager.RefreshProvidersAsync();
                     pivotLocation_SelectionChanged(LocationPivot, null);
                     App.NeedToReloadProviders = false;
                 }
                 else
-                    await clipboardManager.ReloadAsync();
+                    await clipboardManager.ReloadAllProvidersAsync();
             }
         }
 
@@ -106,7 +106,7 @@ namespace Connections
             }
             else
             {
-                await clipboardManager.CreateDirectoryAsync(PathTextBox.Text);
+                await clipboardManager.CreateFolderAsync(PathTextBox.Text);
             }
 
             FooterGrid.Visibility = Visibility.Visible;
@@ -116,19 +116,19 @@ namespace Connections
 
         private async void refreshButton_Click(object sender, EventArgs e)
         {
-            await clipboardManager.RefreshAsync();
+            await clipboardManager.RefreshCurrentProviderAsync();
         }
 
         private async void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            int count = clipboardManager.GetSelectedCount();
+            int count = clipboardManager.CountSelectedFiles();
             // With nothing selected, no confirmation is shown.
             if (count == 0)
                 return;
             else
             {
                 if (MessageBox.Show(AppResources.DeleteFilesMsgText, AppResources.MsgBoxAtenttionTitleText, MessageBoxButton.OKCancel) == MessageBoxResult.OK)
-                    await clipboardManager.DeleteSelectedAsync(TitleText);
+                    await clipboardManager.DeleteFilesAsync(TitleText);
                 else
                     return;
             }

@@ -33,10 +33,10 @@ namespace Connections
                         {
                             // The file is queued in the clipboard manager first because
                             // DeleteItemsAsync deletes whatever items that manager holds.
-                            this.Owner.clipboardManager.AddItem(this.Context.SelectedFile);
+                            this.Owner.clipboardManager.SelectSingleFile(this.Context.SelectedFile);
                             // The current title is passed along with the delete call, which is
                             // awaited so that progress shows before completion.
-                            awaiter = this.Owner.clipboardManager.DeleteItemsAsync(this.Owner.TitleText).GetAwaiter();
+                            awaiter = this.Owner.clipboardManager.DeleteFilesAsync(this.Owner.TitleText).GetAwaiter();
                             if (!awaiter.IsCompleted)
                             {
                                 // The state and awaiter are stored before scheduling the

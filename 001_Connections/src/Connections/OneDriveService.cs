@@ -39,6 +39,11 @@ namespace Connections {
             }
         }
 
+        /// <summary>
+        /// Appended to an item's id to download its thumbnail instead of its content.
+        /// </summary>
+        public const string WebDavThumbSuffix = "/picture?type=thumbnail";
+
         #endregion
 
         #region Ctor
@@ -280,5 +285,21 @@ namespace Connections {
 		}
 
         #endregion
+    
+
+        public Task<Stream> OpenReadAsync(string fileId, TransferMode mode, DateTime? lastWriteTime = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<StorageFile> GetStorageFileAsync(string fileId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task FlushCacheAsync()
+        {
+            return Task.CompletedTask;
+        }
     }
 }

@@ -4,14 +4,16 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Windows.Storage;
+using WebDavClient;
 
 namespace Connections
 {
     public sealed class RemoteFileService : IStorageProvider
     {
-        private FtpClient client;
+        private WebDavSession client;
         private BreadcrumbBuilder sharedFolder;
-        private Progress<ProgressUpdate> uploadProgress;
+        private Progress<TransferProgress> uploadProgress;
         private IProgress<DownloadProgress> progress;
 
 
@@ -19,8 +21,8 @@ namespace Connections
         {
             // Progress<T> captures the synchronization context current at construction, so
             // ProgressChanged runs on that context rather than on the thread doing the upload.
-            this.uploadProgress = new Progress<ProgressUpdate>();
-            client = new FtpClient(hostOrIp, port, isAccountSAccount, shareFolder, userName, password);
+            this.uploadProgress = new Progress<TransferProgress>();
+            client = new WebDavSession(hostOrIp, port, isAccountSAccount, shareFolder, userName, password);
             sharedFolder = new BreadcrumbBuilder();
             sharedFolder.IsWeb = EmbeddedDataReader.ReadInt32(1540) != 0;
             this.uploadProgress.ProgressChanged += Progress_ProgressChanged;
@@ -38,7 +40,7 @@ namespace Connections
         /// Forwards only the percentage; until an upload has stored a reporter, updates are
         /// dropped.
         /// </summary>
-        private void Progress_ProgressChanged(object sender, ProgressUpdate e)
+        private void Progress_ProgressChanged(object sender, TransferProgress e)
         {
             if (progress != null)
             {
@@ -57,7 +59,7 @@ namespace Connections
         public async Task<List<FileEntry2>> ListItemsAsync(string path, string prefix)
         {
             // Request the content of the folder.
-            List<RemoteItem> ShareList = await client.ListDirectoryAsync(path);
+            List<WebDavClient.FileEntry> ShareList = await client.ListFolderAsync(path);
 
             List<FileEntry2> ContentList = new List<FileEntry2>();
 
@@ -115,27 +117,31 @@ namespace Connections
 
         public async Task DeleteAsync(string folderName)
         {
-            await client.DeleteFileAsync(folderName);
+            await client.DeleteAsync(folderName);
         }
 
         public async Task RefreshItemAsync(string folderName)
         {
-            await client.DeleteFileAsync(folderName);
+            await client.DeleteAsync(folderName);
         }
 
         public async Task MoveAsync(string sourcePath, string targetPath)
         {
-            await client.MoveFileAsync(sourcePath, targetPath);
+            await client.MoveAsync(sourcePath, targetPath);
         }
 
         public async Task CopyAsync(string sourcePath, string targetPath)
         {
-            await client.MoveFileAsync(sourcePath, targetPath);
+            await client.CopyAsync(sourcePath, targetPath);
         }
 
+        /// <summary>
+        /// A rename is a move inside the same folder.
+        /// </summary>
         public async Task RenameAsync(string path, string newName)
         {
-            await client.RenameFileAsync(path, newName);
+            int folderEnd = path.Replace('\\', '/').LastIndexOf('/');
+            await client.MoveAsync(path, (folderEnd < 0 ? "" : path.Substring(0, folderEnd + 1)) + newName);
         }
 
         public async Task<Stream> DownloadAsync(FileEntry2 file, IProgress<DownloadProgress> downloadProgress, CancellationToken cancellationToken, bool isSeekable)
@@ -147,7 +153,7 @@ namespace Connections
 
         public async Task<Stream> DownloadAsync(string fileName, IProgress<DownloadProgress> downloadProgress, CancellationToken cancellationToken, bool isSeekable)
         {
-            Stream stream = await client.DownloadFileAsync(fileName, isSeekable);
+            Stream stream = await client.DownloadAsync(fileName, isSeekable);
             return stream;
         }
 
@@ -156,7 +162,31 @@ namespace Connections
             // Each upload replaces the stored reporter, so progress raised by an earlier upload
             // still running is forwarded to the most recent caller instead.
             this.progress = uploadReport;
-            await client.UploadFileAsync(string.Concat(folder, ResourceStrings.GetString(1712), fileName), data, length, (IProgress<ProgressUpdate>)this.uploadProgress, cancellationToken);
+            await client.UploadAsync(string.Concat(folder, ResourceStrings.GetString(1712), fileName), data, length, (IProgress<TransferProgress>)this.uploadProgress, cancellationToken);
+        }
+    
+
+        /// <summary>
+        /// WebDAV has no session to open: every request carries the credentials.
+        /// </summary>
+        public Task ConnectAsync()
+        {
+            return Task.CompletedTask;
+        }
+
+        public Task FlushCacheAsync()
+        {
+            return Task.CompletedTask;
+        }
+
+        public Task<Stream> OpenReadAsync(string fileName, TransferMode mode, DateTime? lastWriteTime = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public Task<StorageFile> GetStorageFileAsync(string fileName)
+        {
+            throw new NotSupportedException();
         }
     }
 }

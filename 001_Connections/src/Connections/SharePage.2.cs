@@ -55,12 +55,12 @@ namespace Connections
             }
             // ToList takes a snapshot of the ticked items so the save works on a fixed list while
             // the collection may change.
-            await clipboardManager.SaveItemsAsync(checkedItems.ToList(), TitleText, OnPasteProgressChanged, OverallProgressChangedEvent);
+            await clipboardManager.SavePicturesFromAlbumsAsync(checkedItems.ToList(), TitleText, OnPasteProgressChanged, OverallProgressChangedEvent);
         }
 
         private async void Refresh()
         {
-            await clipboardManager.RefreshAsync();
+            await clipboardManager.RefreshCurrentProviderAsync();
         }
 
         private async void PickAndShare()
@@ -69,7 +69,7 @@ namespace Connections
             // held before.
             try
             {
-                pendingShareFiles = await clipboardManager.DownloadFilesAsync(SelectedProvider(), TitleText, OnPasteProgressChanged);
+                pendingShareFiles = await clipboardManager.GetStorageFilesAsync(SelectedProvider(), TitleText, OnPasteProgressChanged);
             }
             catch (Exception)
             {

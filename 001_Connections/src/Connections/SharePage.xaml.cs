@@ -61,7 +61,7 @@ namespace Connections
 
             // Loaded after the share block assigns ClipBoard, so the clipboard state is in place
             // before the providers refresh.
-            await clipboardManager.LoadContentAsync();
+            await clipboardManager.RefreshProvidersAsync();
 
             RefreshProvider();
             if (TrialState.IsTrial)

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using ShareFolder.Providers.VFS;
 using Windows.Storage;
@@ -33,7 +34,7 @@ namespace Connections
 
         #region Method
 
-        public bool IsAvailable
+        public bool IsConnected
         {
             get
             {
@@ -41,7 +42,7 @@ namespace Connections
             }
         }
 
-        public async Task InitializeAsync()
+        public async Task ConnectAsync()
         {
             _provider = new VfsDbContext(ResourceStrings.GetString(13651));
             if (!_provider.DatabaseExists())
@@ -210,16 +211,16 @@ namespace Connections
             #endregion Init
         }
 
-        public async Task<List<FileEntry2>> ListEntriesAsync(string rootFolder)
+        public async Task<List<FileEntry2>> ListItemsAsync(string rootFolder)
         {
-            return await ListEntriesAsync(GetCurrentPath(), rootFolder);
+            return await ListItemsAsync(GetAccountName(), rootFolder);
         }
 
         /// <summary>
         /// Runs the queries on a worker thread and rethrows any failure on the caller's side after
         /// the await, so exceptions are not lost inside Task.Run.
         /// </summary>
-        public async Task<List<FileEntry2>> ListEntriesAsync(string path, string rootFolder)
+        public async Task<List<FileEntry2>> ListItemsAsync(string path, string rootFolder)
         {
             Exception throwEx = null;
             var list = new List<FileEntry2>();
@@ -305,17 +306,17 @@ namespace Connections
             return list;
         }
 
-        public void SelectEntry(FileEntry2 attributes)
+        public void RemoveItem(FileEntry2 attributes)
         {
             _pathBuilder.PushSegment(attributes.FileName);
         }
 
-        public void ClearSelection()
+        public void Disconnect()
         {
             _pathBuilder.PopSegment();
         }
 
-        public string GetCurrentPath()
+        public string GetAccountName()
         {
             return _pathBuilder.BuildPath();
         }
@@ -344,7 +345,7 @@ namespace Connections
         /// by the Id the database assigns on submit. If the name already exists nothing happens and
         /// no error is raised.
         /// </summary>
-        public async Task CreateDirectoryAsync(string name)
+        public async Task CreateFolderAsync(string name)
         {
             Directory entity = new Directory();
             string parentPath = ToDirectorySystemFilePath(name);
@@ -393,7 +394,7 @@ namespace Connections
         /// a new one. ReadWrite reuses or inserts a record and resets its name, creation time and
         /// write time. In every mode the record is submitted before the stream is built around it.
         /// </summary>
-        public async Task<Stream> OpenFileAsync(string fileUrl, TransferMode cachMode, DateTime? deviceUpdatedTime = null)
+        public async Task<Stream> OpenReadAsync(string fileUrl, TransferMode cachMode, DateTime? deviceUpdatedTime = null)
         {
             Stream stream = null;
             Exception throwEx = null;
@@ -495,7 +496,7 @@ namespace Connections
             return stream;
         }
 
-        public async Task DeleteFileAsync(string path)
+        public async Task DeleteAsync(string path)
         {
             var entity = GetFile(path);
             StorageFile file = null;
@@ -520,7 +521,7 @@ namespace Connections
             _provider.SubmitChanges();
         }
 
-        public async Task DeleteDirectoryAsync(string path)
+        public async Task RefreshItemAsync(string path)
         {
             var entity = GetDirectory(path);
             StorageFolder currentFolder = _localFolder;
@@ -536,7 +537,7 @@ namespace Connections
             _dictionary.Clear();
         }
 
-        public async Task MoveFileAsync(string sourceFile, string destFile)
+        public async Task MoveAsync(string sourceFile, string destFile)
         {
             string parentSourcePath = ToDirectorySystemFilePath(sourceFile);
             string parentDestPath = ToDirectorySystemFilePath(destFile);
@@ -591,7 +592,7 @@ namespace Connections
         /// Only database rows change. Storage subfolders are keyed by Id, so renaming or
         /// re-parenting a directory never touches the file system.
         /// </summary>
-        public async Task MoveDirectoryAsync(string sourceFolder, string destFolder)
+        public async Task CopyAsync(string sourceFolder, string destFolder)
         {
             Exception throwEx = null;
             string parentSourcePath = ToDirectorySystemFilePath(sourceFolder);
@@ -658,6 +659,44 @@ namespace Connections
 
             file = await localFolder.GetFileAsync(entity.Name);
             return file;
+        }
+
+        /// <summary>
+        /// A rename is a move inside the same folder.
+        /// </summary>
+        public async Task RenameAsync(string path, string newName)
+        {
+            string parentPath = ToDirectorySystemFilePath(path);
+            await MoveAsync(path, String.IsNullOrEmpty(parentPath) ? newName : parentPath + ResourceStrings.GetString(1709) + newName);
+        }
+
+        public async Task<Stream> DownloadAsync(FileEntry2 file, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, bool isSeekable)
+        {
+            return await DownloadAsync(file.Path + ResourceStrings.GetString(1709) + file.FileName, progress, cancellationToken, isSeekable);
+        }
+
+        /// <summary>
+        /// The files are on the phone, so a download reads the stored file.
+        /// </summary>
+        public async Task<Stream> DownloadAsync(string fileName, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, bool isSeekable)
+        {
+            return await OpenReadAsync(fileName, TransferMode.Read);
+        }
+
+        /// <summary>
+        /// An upload writes the data into a new stored file.
+        /// </summary>
+        public async Task UploadAsync(string folder, string fileName, Stream data, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, long length)
+        {
+            using (Stream target = await OpenReadAsync(String.IsNullOrEmpty(folder) ? fileName : folder + ResourceStrings.GetString(1709) + fileName, TransferMode.Write))
+            {
+                await data.CopyToAsync(target, 16 * 1024, cancellationToken);
+            }
+        }
+
+        public Task FlushCacheAsync()
+        {
+            return Task.CompletedTask;
         }
 
         #endregion

@@ -135,7 +135,7 @@ namespace ShareFolder.Providers.VFS
 	internal sealed class VfsDbContext : DataContext
 	{
 		public VfsDbContext(string connectionString) : base(connectionString) { }
-		public Table<Directory> Directories { get { return GetTable<Directory>(); } }
+		public Table<Directory> Directorys { get { return GetTable<Directory>(); } }
 		public Table<File> Files { get { return GetTable<File>(); } }
 	}
 }

@@ -1,0 +1,82 @@
+// Stand-in for the Live SDK (Microsoft.Live) that OneDriveService talks to OneDrive with. It holds
+// state only: every call would go to the OneDrive server, so here it throws NotSupportedException.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace Microsoft.Live
+{
+    public enum OverwriteOption { Overwrite = 1 }
+
+    public sealed class LiveConnectSession
+    {
+    }
+
+    public sealed class LiveOperationProgress
+    {
+        public double ProgressPercentage { get; set; }
+    }
+
+    public class LiveOperationResult
+    {
+        /// <summary>The server's JSON reply as a dictionary.</summary>
+        public IDictionary<string, object> Result { get; set; }
+    }
+
+    public sealed class LiveDownloadOperationResult
+    {
+        public Stream Stream { get; set; }
+    }
+
+    public sealed class LiveConnectClient
+    {
+        public LiveConnectClient(LiveConnectSession session)
+        {
+            Session = session;
+        }
+
+        public LiveConnectSession Session { get; }
+
+        public Task<LiveOperationResult> GetAsync(string path)
+        {
+            throw NoServer();
+        }
+
+        public Task<LiveOperationResult> PostAsync(string path, IDictionary<string, object> body)
+        {
+            throw NoServer();
+        }
+
+        public Task<LiveOperationResult> PutAsync(string path, IDictionary<string, object> body)
+        {
+            throw NoServer();
+        }
+
+        public Task<LiveOperationResult> DeleteAsync(string path)
+        {
+            throw NoServer();
+        }
+
+        public Task<LiveOperationResult> CopyAsync(string path, string destination)
+        {
+            throw NoServer();
+        }
+
+        public Task<LiveOperationResult> UploadAsync(string path, string fileName, Stream inputStream, OverwriteOption option, CancellationToken ct, IProgress<LiveOperationProgress> progress)
+        {
+            throw NoServer();
+        }
+
+        public Task<LiveDownloadOperationResult> DownloadAsync(string path, CancellationToken ct, IProgress<LiveOperationProgress> progress)
+        {
+            throw NoServer();
+        }
+
+        private static Exception NoServer()
+        {
+            return new NotSupportedException("OneDrive is not reachable here.");
+        }
+    }
+}
