@@ -80,3 +80,28 @@ namespace Microsoft.Live
         }
     }
 }
+
+namespace Microsoft.Live
+{
+    public enum LiveConnectSessionStatus { Unknown = 0, Connected = 1, NotConnected = 2 }
+
+    public sealed class LiveConnectSessionChangedEventArgs : EventArgs
+    {
+        public LiveConnectSessionStatus Status { get; set; }
+
+        public LiveConnectSession Session { get; set; }
+    }
+}
+
+namespace Microsoft.Live.Controls
+{
+    /// <summary>The sign-in button; signing in is a sign-in service, so nothing here ever signs in.</summary>
+    public class SignInButton : System.Windows.Controls.Control
+    {
+        public string ClientId { get; set; }
+
+        public string Scopes { get; set; }
+
+        public event EventHandler<LiveConnectSessionChangedEventArgs> SessionChanged;
+    }
+}

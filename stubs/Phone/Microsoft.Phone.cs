@@ -98,6 +98,9 @@ namespace Microsoft.Phone.Shell
 
         public event EventHandler<ClosingEventArgs> Closing;
 
+        /// <summary>Raised when the app comes back from a picker, with what was picked.</summary>
+        public event EventHandler<Windows.ApplicationModel.Activation.IActivatedEventArgs> ContractActivated;
+
         public void RaiseLaunching(LaunchingEventArgs e)
         {
             Launching?.Invoke(this, e);
@@ -116,6 +119,11 @@ namespace Microsoft.Phone.Shell
         public void RaiseClosing(ClosingEventArgs e)
         {
             Closing?.Invoke(this, e);
+        }
+
+        public void RaiseContractActivated(Windows.ApplicationModel.Activation.IActivatedEventArgs e)
+        {
+            ContractActivated?.Invoke(this, e);
         }
     }
 }

@@ -142,6 +142,14 @@ namespace System.Windows.Controls
     {
     }
 
+    public class Slider : RangeBase
+    {
+    }
+
+    public class ComboBox : Selector
+    {
+    }
+
     public class ScrollViewer : ContentControl
     {
     }

@@ -57,7 +57,7 @@ namespace Telerik.Windows.Controls
         public bool IsOpen { get; set; }
     }
 
-    public class RadListPicker : ItemsControl
+    public class RadListPicker : Selector
     {
     }
 
@@ -107,6 +107,8 @@ namespace Telerik.Windows.Controls
         public bool IsCheckModeActive { get; set; }
 
         public DataVirtualizationMode DataVirtualizationMode { get; set; }
+
+        public System.Collections.IList SelectedItems { get; } = new System.Collections.Generic.List<object>();
 
         /// <summary>The items on screen: with no screen here, one for every item shown.</summary>
         public RadVirtualizingDataControlItem[] ViewportItems

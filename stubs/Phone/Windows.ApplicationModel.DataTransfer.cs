@@ -76,9 +76,14 @@ namespace Windows.ApplicationModel.DataTransfer
             return Current;
         }
 
+        public event Windows.Foundation.TypedEventHandler<DataTransferManager, DataRequestedEventArgs> DataRequested;
+
+        /// <summary>Asks the registered page for what to share, and prints its title.</summary>
         public static void ShowShareUI()
         {
-            Console.WriteLine("DataTransferManager: share UI");
+            DataRequestedEventArgs args = new DataRequestedEventArgs(new DataRequest());
+            Current.DataRequested?.Invoke(Current, args);
+            Console.WriteLine("DataTransferManager: share " + args.Request.Data.Properties.Title);
         }
     }
 }

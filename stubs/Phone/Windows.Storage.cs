@@ -1,6 +1,6 @@
 // Stand-in for the parts of WinRT storage around Windows.Storage (which is in Windows.cs): the
 // streams (Windows.Storage.Streams, and System.IO's AsStream that turns one into a .NET stream),
-// an item's basic properties (Windows.Storage.FileProperties), and the namespaces the app only
+// an item's basic properties and thumbnail (Windows.Storage.FileProperties), and the namespaces the app only
 // imports (Windows.Storage.Search, Windows.Storage.AccessCache,
 // System.Runtime.InteropServices.WindowsRuntime), each with one of its types so it exists.
 using System;
@@ -18,14 +18,19 @@ namespace Windows.Storage.Streams
     {
     }
 
-    internal sealed class FileRandomAccessStream : IRandomAccessStream
+    /// <summary>A stream to read from (a thumbnail's).</summary>
+    public interface IInputStream : IDisposable
     {
-        internal FileRandomAccessStream(System.IO.Stream stream)
+    }
+
+    internal sealed class FileRandomAccessStream : IRandomAccessStream, IInputStream
+    {
+        internal FileRandomAccessStream(global::System.IO.Stream stream)
         {
             Stream = stream;
         }
 
-        internal System.IO.Stream Stream { get; }
+        internal global::System.IO.Stream Stream { get; }
 
         public void Dispose()
         {
@@ -42,6 +47,24 @@ namespace Windows.Storage.FileProperties
 
         public DateTimeOffset ItemDate { get; set; }
     }
+
+    public enum ThumbnailMode { PicturesView = 0 }
+
+    /// <summary>An item's thumbnail: here the file's own bytes.</summary>
+    public sealed class StorageItemThumbnail
+    {
+        private readonly byte[] data;
+
+        internal StorageItemThumbnail(byte[] data)
+        {
+            this.data = data;
+        }
+
+        public IInputStream GetInputStreamAt(ulong position)
+        {
+            return new FileRandomAccessStream(new global::System.IO.MemoryStream(data, (int)position, data.Length - (int)position, false));
+        }
+    }
 }
 
 namespace Windows.Storage.Search
@@ -53,6 +76,23 @@ namespace Windows.Storage.AccessCache
 {
     public static class StorageApplicationPermissions
     {
+        public static StorageItemAccessList FutureAccessList { get; } = new StorageItemAccessList();
+    }
+
+    /// <summary>The items the app may open again later, by token.</summary>
+    public sealed class StorageItemAccessList
+    {
+        private readonly global::System.Collections.Generic.Dictionary<string, IStorageItem> items = new global::System.Collections.Generic.Dictionary<string, IStorageItem>();
+
+        public void AddOrReplace(string token, IStorageItem file)
+        {
+            items[token] = file;
+        }
+
+        public void Remove(string token)
+        {
+            items.Remove(token);
+        }
     }
 }
 
@@ -68,6 +108,11 @@ namespace System.IO
     public static class WindowsRuntimeStreamExtensions
     {
         public static Stream AsStream(this IRandomAccessStream windowsRuntimeStream)
+        {
+            return ((FileRandomAccessStream)windowsRuntimeStream).Stream;
+        }
+
+        public static Stream AsStreamForRead(this IInputStream windowsRuntimeStream)
         {
             return ((FileRandomAccessStream)windowsRuntimeStream).Stream;
         }

@@ -51,7 +51,7 @@ namespace Windows.Storage
                 }
                 using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    return new StorageFolder(System.IO.Path.TrimEndingDirectorySeparator((string)root.GetValue(store)));
+                    return new StorageFolder(global::System.IO.Path.TrimEndingDirectorySeparator((string)root.GetValue(store)));
                 }
             }
         }
@@ -66,7 +66,7 @@ namespace Windows.Storage
 
         public string Name
         {
-            get { return System.IO.Path.GetFileName(Path); }
+            get { return global::System.IO.Path.GetFileName(Path); }
         }
 
         public string Path { get; private set; }
@@ -133,13 +133,13 @@ namespace Windows.Storage
         public Task<StorageFile> CreateFileAsync(string desiredName, CreationCollisionOption options)
         {
             string path = StoragePath.Combine(Path, desiredName);
-            if (System.IO.File.Exists(path) && options == CreationCollisionOption.FailIfExists)
+            if (global::System.IO.File.Exists(path) && options == CreationCollisionOption.FailIfExists)
             {
                 throw StoragePath.AlreadyExists(path);
             }
-            if (!System.IO.File.Exists(path) || options == CreationCollisionOption.ReplaceExisting)
+            if (!global::System.IO.File.Exists(path) || options == CreationCollisionOption.ReplaceExisting)
             {
-                System.IO.File.Create(path).Dispose();
+                global::System.IO.File.Create(path).Dispose();
             }
             return Task.FromResult(new StorageFile(path));
         }
@@ -169,7 +169,7 @@ namespace Windows.Storage
 
         public Task RenameAsync(string desiredName)
         {
-            string path = StoragePath.Combine(System.IO.Path.GetDirectoryName(Path), desiredName);
+            string path = StoragePath.Combine(global::System.IO.Path.GetDirectoryName(Path), desiredName);
             Directory.Move(Path, path);
             Path = path;
             return Task.CompletedTask;
@@ -191,14 +191,14 @@ namespace Windows.Storage
 
         public string Name
         {
-            get { return System.IO.Path.GetFileName(Path); }
+            get { return global::System.IO.Path.GetFileName(Path); }
         }
 
         public string Path { get; private set; }
 
         public DateTimeOffset DateCreated
         {
-            get { return System.IO.File.GetCreationTime(Path); }
+            get { return global::System.IO.File.GetCreationTime(Path); }
         }
 
         public bool IsOfType(StorageItemTypes type)
@@ -211,10 +211,15 @@ namespace Windows.Storage
             return Task.FromResult(new BasicProperties { Size = (ulong)new FileInfo(Path).Length, ItemDate = DateCreated });
         }
 
+        public Task<StorageItemThumbnail> GetThumbnailAsync(ThumbnailMode mode)
+        {
+            return Task.FromResult(new StorageItemThumbnail(global::System.IO.File.ReadAllBytes(Path)));
+        }
+
         public static Task<StorageFile> GetFileFromPathAsync(string path)
         {
             path = StoragePath.Local(path);
-            if (!System.IO.File.Exists(path))
+            if (!global::System.IO.File.Exists(path))
             {
                 throw new FileNotFoundException("The file " + path + " does not exist.", path);
             }
@@ -239,11 +244,11 @@ namespace Windows.Storage
             string path = StoragePath.Combine(destinationFolder.Path, desiredNewName);
             if (path != Path)
             {
-                if (System.IO.File.Exists(path))
+                if (global::System.IO.File.Exists(path))
                 {
                     throw StoragePath.AlreadyExists(path);
                 }
-                System.IO.File.Move(Path, path);
+                global::System.IO.File.Move(Path, path);
                 Path = path;
             }
             return Task.CompletedTask;
@@ -251,7 +256,7 @@ namespace Windows.Storage
 
         public Task DeleteAsync()
         {
-            System.IO.File.Delete(Path);
+            global::System.IO.File.Delete(Path);
             return Task.CompletedTask;
         }
     }
@@ -262,12 +267,12 @@ namespace Windows.Storage
         /// <summary>A phone path with this machine's separator: the phone separates with '\'.</summary>
         public static string Local(string path)
         {
-            return path.Replace('\\', System.IO.Path.DirectorySeparatorChar);
+            return path.Replace('\\', global::System.IO.Path.DirectorySeparatorChar);
         }
 
         public static string Combine(string folder, string name)
         {
-            return System.IO.Path.Combine(folder, Local(name));
+            return global::System.IO.Path.Combine(folder, Local(name));
         }
 
         /// <summary>The phone's error for an existing name (HRESULT 0x80070050, ERROR_FILE_EXISTS).</summary>
@@ -290,15 +295,85 @@ namespace Windows.ApplicationModel
 
 namespace Windows.ApplicationModel.DataTransfer.ShareTarget
 {
+    /// <summary>What another app shares with this one, and the reports back to it.</summary>
     public sealed class ShareOperation
     {
+        public Windows.ApplicationModel.DataTransfer.DataPackageView Data { get; set; }
+
+        public void ReportStarted()
+        {
+            Console.WriteLine("ShareOperation: started");
+        }
+
+        public void ReportCompleted()
+        {
+            Console.WriteLine("ShareOperation: completed");
+        }
+
+        public void ReportError(string value)
+        {
+            Console.WriteLine("ShareOperation: error " + value);
+        }
     }
 }
 
 namespace Windows.ApplicationModel.Activation
 {
+    public interface IActivatedEventArgs
+    {
+    }
+
+    /// <summary>The app is back from the folder picker with the folder the user chose, or null.</summary>
+    public sealed class FolderPickerContinuationEventArgs : IActivatedEventArgs
+    {
+        public Windows.Storage.StorageFolder Folder { get; set; }
+    }
+
     public sealed class ShareTargetActivatedEventArgs
     {
         public Windows.ApplicationModel.DataTransfer.ShareTarget.ShareOperation ShareOperation { get; set; }
+    }
+}
+
+namespace Windows.Storage.Pickers
+{
+    public enum PickerLocationId { DocumentsLibrary = 0, ComputerFolder = 1 }
+
+    /// <summary>The system folder picker; there is none here, so it only prints that it was asked.</summary>
+    public sealed class FolderPicker
+    {
+        public PickerLocationId SuggestedStartLocation { get; set; }
+
+        public global::System.Collections.Generic.IDictionary<string, object> ContinuationData { get; } = new global::System.Collections.Generic.Dictionary<string, object>();
+
+        public void PickFolderAndContinue()
+        {
+            Console.WriteLine("FolderPicker: pick a folder from " + SuggestedStartLocation);
+        }
+    }
+}
+
+namespace Windows.System
+{
+    /// <summary>Opens a file in the app for its type; there is none here, so it prints the file.</summary>
+    public static class Launcher
+    {
+        public static Task<bool> LaunchFileAsync(Windows.Storage.StorageFile file)
+        {
+            Console.WriteLine("Launcher: open " + file.Path);
+            return Task.FromResult(true);
+        }
+    }
+}
+
+namespace Windows.Foundation
+{
+    public delegate void TypedEventHandler<TSender, TResult>(TSender sender, TResult args);
+}
+
+namespace Windows.UI
+{
+    public struct Color
+    {
     }
 }

@@ -146,7 +146,7 @@ namespace Connections
 
         private void txtHost_ActionButtonTap(object sender, EventArgs e)
         {
-            NavigationService.Navigate(new Uri("/Pages/Searcher.xaml", UriKind.RelativeOrAbsolute));
+            NavigationService.Navigate(new Uri("/Views/SMBServers.xaml", UriKind.RelativeOrAbsolute));
         }
     }
 }

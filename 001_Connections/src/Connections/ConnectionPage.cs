@@ -10,7 +10,6 @@ namespace Connections
     using ShareFolder.UI;
     using System.ComponentModel;
     using System;
-    using Telerik.Windows.Examples.Common;
     using Telerik.Windows.Controls;
     
     
@@ -292,7 +291,7 @@ namespace Connections
         
         private void txtHost_ActionButtonTap(object sender, EventArgs e)
         {
-            NavigationService.Navigate(new Uri("/BrowseServers.xaml", UriKind.Relative));
+            NavigationService.Navigate(new Uri("/Views/SMBServers.xaml", UriKind.Relative));
         }
         
         /// <summary>

@@ -22,6 +22,15 @@ namespace Connections
 	}
 
 	/// <summary>
+	/// The kind of entry a provider view acts on.
+	/// </summary>
+	public enum FileType
+	{
+		File,
+		Folder
+	}
+
+	/// <summary>
 	/// How a provider orders its files, in the order of the page's sort list.
 	/// </summary>
 	public enum SortType

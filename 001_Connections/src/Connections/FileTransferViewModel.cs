@@ -185,7 +185,7 @@ namespace Connections
 
                     if (ShareFolder.App.ShareOperation != null)
                         ShareFolder.App.ShareOperation.ReportStarted();
-                    await fileCopier.CopyFilesAsync(progress);
+                    await fileCopier.DoWork(progress);
                     // The clipboard is emptied only after a successful copy, so a failed paste can
                     // be retried with the same files.
                     clipBoard.Files.Clear();
@@ -398,7 +398,7 @@ namespace Connections
                 fileCopier.StatusLabel = statusLabel;
                 Progress<DownloadProgress> progress = new Progress<DownloadProgress>();
                 progress.ProgressChanged += progressChanged;
-                await fileCopier.CopyFilesAsync(progress);
+                await fileCopier.DoWork(progress);
             }
             catch (Exception ex)
             {
@@ -450,7 +450,7 @@ namespace Connections
                 fileCopier.StatusLabel = statusLabel;
                 Progress<DownloadProgress> progress = new Progress<DownloadProgress>();
                 progress.ProgressChanged += progressChanged;
-                await fileCopier.CopyFilesAsync(progress);
+                await fileCopier.DoWork(progress);
             }
             catch (Exception ex)
             {

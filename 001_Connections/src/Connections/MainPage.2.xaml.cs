@@ -41,10 +41,10 @@ namespace Connections
 				FileEntry2 itemSelected = this.SelectedProvider().FileListControl.SelectedItem as FileEntry2;
 				if (itemSelected != null)
 				{
-					this.renameWindow.SelectedFile = itemSelected;
-					this.renameTxtInput.Text = itemSelected.FileName;
-					this.renameWindow.IsOpen = true;
-					this.renameTxtInput.Focus();
+					this.renamingFile = itemSelected;
+					this.NameTextBox.Text = itemSelected.FileName;
+					this.SortGrid.Visibility = System.Windows.Visibility.Visible;
+					this.NameTextBox.Focus();
 				}
 			}
 		}
@@ -86,7 +86,7 @@ namespace Connections
             // calls add 15, 15, then 10, and pageIndex ends at 40.
             List<AlbumItem> itemsToAdd = album.Pictures.Cast<Microsoft.Xna.Framework.Media.Picture>()
                                                                  .OrderByDescending(p => p.Date)
-                                                                 .Select(p => new AlbumItem(){ FileName = p.Name, Picture = p.GetThumbnail()})
+                                                                 .Select(p => new AlbumItem(){ Name = p.Name, Thumbnail = p.GetThumbnail()})
                                                                  .Skip(pageIndex)
                                                                  .Take(p_MaxItem)
                                                                  .ToList();
@@ -137,14 +137,14 @@ namespace Connections
 		private async void btnSaveImages_Click(object sender, RoutedEventArgs e)
 		{
 			//Select album
-			if (cmbAlbum.SelectedItem == null)
+			if (ProviderPicker.SelectedItem == null)
 			{
 				MessageBox.Show(AppResources.PlaceHolderAlbums);
 				return;
 			}
 
 			//Ensure that one file has been selected before asking where to save
-			if (lstPictures.SelectedItems.Count == 0)
+			if (ProviderList.SelectedItems.Count == 0)
 				return;
 
 			//Get where saving picture
@@ -158,8 +158,8 @@ namespace Connections
 			}
 
 			//Show pending message and disable application
-			this.infoPanel.Visibility = System.Windows.Visibility.Visible;
-			this.InternalProgressControl.Text = AppResources.LoadingMessage;
+			this.ContentGrid.Visibility = System.Windows.Visibility.Visible;
+			this.TitleText.Text = AppResources.LoadingMessage;
 			this.IsEnabled = false;
 
 			try
@@ -179,20 +179,20 @@ namespace Connections
 							// stream is then rewound so the library reads it from the first byte.
 							bitmap.SaveJpeg(imageStream, bitmap.PixelWidth, bitmap.PixelHeight, 0, 100);
 							imageStream.Seek(0, SeekOrigin.Begin);
-							library.SavePictureToCameraRoll(this.lstPictures.SelectedItem + ".jpg", imageStream);
+							library.SavePictureToCameraRoll(this.ProviderList.SelectedItem + ".jpg", imageStream);
 						}
 					}
 					else if (collAlbums[lstSaveAlbums.SelectedIndex] == AppResources.MenuOption_SaveTosky)
 					{
 						CloudContext _skydrive = IoCContainer.Resolve<CloudContext>();
-						_skydrive.BaseUri = new Uri(UserSettings.GetSetting<string>(ShareFolder.UI.Storage.SettingsConstants.SkyURI), UriKind.RelativeOrAbsolute);
+						_skydrive.BaseUri = new Uri(UserSettings.GetSetting<string>(SettingsConstants.SkyURI), UriKind.RelativeOrAbsolute);
 
-						await _skydrive.Client.StreamUploadAsync(this.lstPictures.SelectedItem + ".jpg", this.pictureImage.Source as WriteableBitmap);
+						await _skydrive.Client.StreamUploadAsync(this.ProviderList.SelectedItem + ".jpg", this.pictureImage.Source as WriteableBitmap);
 
 					}
 					else
 					{
-						bool saved = await TransfertManager.Copy(new UploadTransfert { DestinationFile = this.FullPath + this.lstPictures.SelectedItem + ".jpg"}, this.pictureImage.Source as WriteableBitmap);
+						bool saved = await TransfertManager.Copy(new UploadTransfert { DestinationFile = this.FullPath + this.ProviderList.SelectedItem + ".jpg"}, this.pictureImage.Source as WriteableBitmap);
 						this.ReloadCurrentPath();
 						ShareWindow.IsOpen = false;
 					}
@@ -209,9 +209,9 @@ namespace Connections
 			finally
 			{
 				//Enable application and hide pending message 
-				this.infoPanel.Visibility = System.Windows.Visibility.Collapsed;
+				this.ContentGrid.Visibility = System.Windows.Visibility.Collapsed;
 				this.IsEnabled = true;
-				this.InternalProgressControl.Text = string.Empty;
+				this.TitleText.Text = string.Empty;
 			}
 		}
 		private void btnCancelSaveImages_Click(object sender, RoutedEventArgs e)
@@ -244,12 +244,12 @@ namespace Connections
 		#endregion
 		private void mnuSettings_Click(object sender, EventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/Views/Settings.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/Settings.xaml", UriKind.Relative));
         }
 
         private void mnuAbout_Click(object sender, EventArgs e)
         {
-            this.NavigationService.Navigate(new Uri("/Views/LicencesPage.xaml", UriKind.Relative));
+            this.NavigationService.Navigate(new Uri("/Main/MainPage.xaml", UriKind.Relative));
         }
 
 
@@ -304,7 +304,7 @@ namespace Connections
 			SelectedProvider().ClearView();
 			// The start-up view is found by its ViewID position among the selected panel's
 			// children.
-			this.FindSelectedPanel().Children[(int)UI.Menus.ViewID.StartUpView].Visibility = System.Windows.Visibility.Visible;
+			this.FindSelectedPanel().Children[(int)ViewID.StartUpView].Visibility = System.Windows.Visibility.Visible;
 		}
 
 		private void btnSelectAll_Click(object sender, RoutedEventArgs e)
@@ -322,8 +322,8 @@ namespace Connections
 		private async void btnShare_Click(object sender, RoutedEventArgs e)
 		{
 			//Show pending message and disable application
-			this.infoPanel.Visibility = System.Windows.Visibility.Visible;
-			this.InternalProgressControl.Text = AppResources.LoadingMessage;
+			this.ContentGrid.Visibility = System.Windows.Visibility.Visible;
+			this.TitleText.Text = AppResources.LoadingMessage;
 			this.IsEnabled = false;
 
 			//Create and save the sharing
@@ -343,9 +343,9 @@ namespace Connections
             await m_ShareOption.ApplyShareAsync();
 			
             //Redisplay the application
-			this.infoPanel.Visibility = System.Windows.Visibility.Collapsed;
+			this.ContentGrid.Visibility = System.Windows.Visibility.Collapsed;
 			this.IsEnabled = true;
-			this.InternalProgressControl.Text = string.Empty;
+			this.TitleText.Text = string.Empty;
 
 		}
 
@@ -468,12 +468,12 @@ namespace Connections
 			// This polls every 500 ms until the progress bar is hidden and its value is back to 0,
 			// then waits 500 ms more. The panel index is not switched while a transfer is still
 			// being shown.
-			while (this.progressBar.Visibility == System.Windows.Visibility.Visible)
+			while (this.LoadingProgress.Visibility == System.Windows.Visibility.Visible)
 			{
 				await Task.Delay(500);
 			}
 
-			while (this.ProgressBar.Value != 0)
+			while (this.StatusProgress.Value != 0)
 			{
 				await Task.Delay(500);
 			}
@@ -482,9 +482,9 @@ namespace Connections
 
 			// Only the child at the selected index stays visible, and all the others are
 			// collapsed.
-			for (int i = 0; i < appPanel.Children.Count; i++)
+			for (int i = 0; i < LayoutGrid.Children.Count; i++)
 			{
-				var child = appPanel.Children[i];
+				var child = LayoutGrid.Children[i];
 				if (i == e.SelectedIndex)
 				{
 					child.Visibility = System.Windows.Visibility.Visible;

@@ -45,7 +45,7 @@ namespace Connections
                     // The provider is initialized only on first creation of its folder, so later
                     // launches skip this and reuse existing contents.
                     VfsShareProvider provider = new VfsShareProvider();
-                    await provider.InitializeAsync();
+                    await provider.ConnectAsync();
                 }
 
                 if (!storage.DirectoryExists(ResourceStrings.GetString(12415)))
@@ -96,7 +96,7 @@ namespace Connections
             }
         }
 
-        private async void createDirectoryButton_Click(object sender, RoutedEventArgs e)
+        private async void createDirectoryButton_Click(object sender, EventArgs e)
         {
             // An empty name is rejected and the footer, pivot and app bar are left unchanged.
             if (PathTextBox.Text == "")
@@ -119,7 +119,7 @@ namespace Connections
             await clipboardManager.RefreshCurrentProviderAsync();
         }
 
-        private async void MenuItem_Click(object sender, RoutedEventArgs e)
+        private async void MenuItem_Click(object sender, EventArgs e)
         {
             int count = clipboardManager.CountSelectedFiles();
             // With nothing selected, no confirmation is shown.

@@ -10,8 +10,41 @@ namespace Connections
 {
     public sealed partial class SharePage : global::Microsoft.Phone.Controls.PhoneApplicationPage, global::Connections.IProviderView
     {
+        /// <summary>
+        /// Asks before deleting the file a provider view offers for deletion, then deletes it.
+        /// </summary>
+        private void ProviderUI_DeleteFile(object sender, global::Connections.FileSelectedEventArgs e)
+        {
+            DeleteFileStateMachine stateMachine = new DeleteFileStateMachine();
+            stateMachine.Owner = this;
+            stateMachine.Context = e;
+            stateMachine.Builder = global::System.Runtime.CompilerServices.AsyncVoidMethodBuilder.Create();
+            stateMachine.State = -1;
+            stateMachine.Builder.Start(ref stateMachine);
+        }
+
+        /// <summary>
+        /// The back key leaves check mode, goes up one folder or back to the connection list
+        /// before it leaves the page.
+        /// </summary>
+        protected override void OnBackKeyPress(global::System.ComponentModel.CancelEventArgs e)
+        {
+            ProviderCommandStateMachine stateMachine = new ProviderCommandStateMachine();
+            stateMachine.Page = this;
+            stateMachine.CancelArgs = e;
+            stateMachine.Builder = global::System.Runtime.CompilerServices.AsyncVoidMethodBuilder.Create();
+            stateMachine.State = -1;
+            stateMachine.Builder.Start(ref stateMachine);
+        }
+
         private partial struct DeleteFileStateMachine : global::System.Runtime.CompilerServices.IAsyncStateMachine
         {
+            public int State;
+            public global::System.Runtime.CompilerServices.AsyncVoidMethodBuilder Builder;
+            public global::Connections.SharePage Owner;
+            public global::Connections.FileSelectedEventArgs Context;
+            private global::System.Runtime.CompilerServices.TaskAwaiter Awaiter;
+
             /// <summary>
             /// Resumes after an await or runs the delete flow from the start; the resumed path is
             /// chosen by comparing the stored state with a value read from embedded data.
@@ -143,10 +176,10 @@ namespace Connections
                                 this.CancelArgs.Cancel = global::Connections.EmbeddedDataReader.ReadInt32(3788) != 0;
                             } else if (this.providerUi.CanOperate)
                             {
-                                this.currentPath = this.providerUi.Provider.GetCurrentPath();
+                                this.currentPath = this.providerUi.Provider.GetAccountName();
                                 // An empty path or the root marker string means the view is at the
                                 // top level.
-                                if (string.IsNullOrEmpty(this.currentPath) || this.currentPath == global::Connections.ResourceStrings.GetString(11313)) /* We are at MyRoot level*/
+                                if (string.IsNullOrEmpty(this.currentPath) || this.currentPath == ResourceStrings.GetString(11313)) /* We are at MyRoot level*/
                                 {
                                     // At the top level, the connection list is shown only when
                                     // connections exist; otherwise the back key is left to its
@@ -164,7 +197,7 @@ namespace Connections
                                     // OpenFolderAsync uses it to move up one level.
                                     this.newItem = new global::Connections.FileEntry2
                                     {
-                                        FileName = global::Connections.ResourceStrings.GetString(2067),
+                                        FileName = ResourceStrings.GetString(2067),
                                         IsDirectory = global::Connections.EmbeddedDataReader.ReadInt32(3796) != 0
                                     };
                                     awaiter = this.providerUi.OpenFolderAsync(this.newItem).GetAwaiter();

@@ -72,6 +72,17 @@ namespace Connections
         internal Button SecondaryButton;
         internal Pivot LocationPivot;
         internal RadBusyIndicator BusyIndicator;
+        internal ListBox lstSaveAlbums;
+        internal Image pictureImage;
+        internal CheckBox chkClearSharedDir;
+        internal CheckBox chkConfigReadOnly;
+        internal CheckBox chkConfigShowPhotoOnPhone;
+        internal TextBox txtShareLogin;
+        internal PasswordBox txtSharePassword;
+        internal Slider shareFileLimit;
+        internal ComboBox smbFileSizeCombobox;
+        internal TextBox txtShareIP;
+        internal CheckBox chkSetInternetState;
 
         private bool isBusy;
 
@@ -119,13 +130,13 @@ namespace Connections
                     AppBarUtil.AddIconButton(ApplicationBar, ResourceStrings.GetString(1840), AppResources.AppBarCopyText, new EventHandler(btnCopy_Click));
                     AppBarUtil.AddIconButton(ApplicationBar, ResourceStrings.GetString(1881), AppResources.AppBarCutText, new EventHandler(btnCut_Click));
                 }
-                AppBarUtil.AddIconButton(ApplicationBar, ResourceStrings.GetString(1896), AppResources.AppBarPasteText, new EventHandler(btnPaste_Click));
-                AppBarUtil.AddIconButton(ApplicationBar, ResourceStrings.GetString(1939), AppResources.AppBarRefreshText, new EventHandler(btnRefresh_Click));
+                AppBarUtil.AddIconButton(ApplicationBar, ResourceStrings.GetString(1896), AppResources.AppBarPasteText, new EventHandler(pasteButton_Click));
+                AppBarUtil.AddIconButton(ApplicationBar, ResourceStrings.GetString(1939), AppResources.AppBarRefreshText, new EventHandler(refreshButton_Click));
                 // Same share-operation check as above, applied to the menu items that change or
                 // import files.
                 if (ShareFolder.App.ShareOperation == null)
                 {
-                    AppBarUtil.AddMenuItem(ApplicationBar, AppResources.AppBarMenuDeleteSelectedText, new EventHandler(mnuDelete_Click));
+                    AppBarUtil.AddMenuItem(ApplicationBar, AppResources.AppBarMenuDeleteSelectedText, new EventHandler(MenuItem_Click));
                     AppBarUtil.AddMenuItem(ApplicationBar, AppResources.AppBarMenuLoadFromGalleryText, new EventHandler(mnuLoadFromGallery_Click));
                     AppBarUtil.AddMenuItem(ApplicationBar, AppResources.AppBarMenuSaveToLibraryText, new EventHandler(mnuSaveImageAudio_Click));
                 }
@@ -271,7 +282,7 @@ namespace Connections
             FooterGrid.Visibility = (Visibility)EmbeddedDataReader.ReadInt32(440);
             LocationPivot.Visibility = (Visibility)EmbeddedDataReader.ReadInt32(444);
 
-            ShowConfirmAppBar(new EventHandler(btnCreateDir_Click), new EventHandler(btnCancelCreateDir_Click));
+            ShowConfirmAppBar(new EventHandler(createDirectoryButton_Click), new EventHandler(btnCancelCreateDir_Click));
             // The box is emptied so a name typed for an earlier folder is not offered again.
             PathTextBox.Text = "";
             PathTextBox.Focus();
@@ -295,7 +306,7 @@ namespace Connections
             LocationPivot.Visibility = (Visibility)EmbeddedDataReader.ReadInt32(480);
 
 
-            ShowConfirmAppBar(new EventHandler(btnRename_Click), new EventHandler(btnCancelRename_Click));
+            ShowConfirmAppBar((sender, e) => RenameFile(), new EventHandler(btnCancelRename_Click));
             // The current name is prefilled so the user edits it instead of retyping it.
             NameTextBox.Text = name;
             NameTextBox.Focus();
@@ -323,6 +334,11 @@ namespace Connections
             UpdateAppBar(EmbeddedDataReader.ReadInt32(492) != 0);
         }
         #endregion
+
+        private static string GetAlbumName(PictureAlbum pictureAlbum)
+        {
+            return pictureAlbum.Name;
+        }
 
         #region IProviderView
 

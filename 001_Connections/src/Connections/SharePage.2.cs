@@ -58,9 +58,32 @@ namespace Connections
             await clipboardManager.SavePicturesFromAlbumsAsync(checkedItems.ToList(), TitleText, OnPasteProgressChanged, OverallProgressChangedEvent);
         }
 
+        private static bool IsChecked(AlbumItem item)
+        {
+            return item.Checked;
+        }
+
         private async void Refresh()
         {
             await clipboardManager.RefreshCurrentProviderAsync();
+        }
+
+        /// <summary>
+        /// The selected provider's current folder, ending with the separator so a name can follow.
+        /// </summary>
+        private string FullPath
+        {
+            get { return SelectedProvider().Provider.GetAccountName() + ResourceStrings.GetString(1709); }
+        }
+
+        private void ReloadCurrentPath()
+        {
+            Refresh();
+        }
+
+        private void ReloadCurrentProvider(bool isLocal)
+        {
+            Refresh();
         }
 
         private async void PickAndShare()

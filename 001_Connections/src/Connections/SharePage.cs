@@ -33,11 +33,11 @@ public sealed partial class SharePage : PhoneApplicationPage, IProviderView
                                 {
                                     Height = new GridLength(1, GridUnitType.Star)
                                 });
-        p.Openning += ProviderUI_Openning;
+        p.Openning += OnFileSelected;
         p.Renaming += ProviderUI_Renaming;
         p.Ready += ProviderUI_Ready;
         p.Working += ProviderUI_Working;
-        p.Deleting += ProviderUI_Deleting;
+        p.Deleting += ProviderUI_DeleteFile;
         // Row 1 is the star-sized row, so the provider view fills the remaining height while the
         // button panel sits in the auto-sized row 0.
         p.SetValue(Grid.RowProperty, 1);
@@ -88,7 +88,7 @@ public sealed partial class SharePage : PhoneApplicationPage, IProviderView
         panel.Children.Add(CreateImageButton(AppResources.btnNone, "/Images/uncheckAll.png", btnSelectNone_Click));
         if (p.AllowSharing)
         {
-            panel.Children.Add(CreateImageButton(AppResources.btnShare.Replace("{0}", ""), "/Images/share.png", btnShare_Click));
+            panel.Children.Add(CreateImageButton(AppResources.btnShare.Replace("{0}", ""), "/Images/share.png", (sender, e) => PickAndShare()));
         }
         // The suffix is the tab's index at the moment before this provider's PivotItem is added,
         // so FindSelectedPanel can match it against SelectedIndex; this only lines up while tabs
@@ -136,7 +136,7 @@ public sealed partial class SharePage : PhoneApplicationPage, IProviderView
         // Skipped when there are no tabs, since SelectedProvider would index an empty list.
         if (providerViews.Count > 0)
         {
-            DisableSelecting(SelectedProvider());
+            ActivateAplicationBar(SelectedProvider());
         }
     }
 
@@ -195,6 +195,17 @@ public sealed partial class SharePage : PhoneApplicationPage, IProviderView
         SecondaryButton = (Button) FindName("btnShare");
         LocationPivot = (Pivot) FindName("pivotLocation");
         BusyIndicator = (RadBusyIndicator) FindName("DataTransferIndicator");
+        lstSaveAlbums = (ListBox) FindName("lstSaveAlbums");
+        pictureImage = (Image) FindName("pictureImage");
+        chkClearSharedDir = (CheckBox) FindName("chkClearSharedDir");
+        chkConfigReadOnly = (CheckBox) FindName("chkConfigReadOnly");
+        chkConfigShowPhotoOnPhone = (CheckBox) FindName("chkConfigShowPhotoOnPhone");
+        txtShareLogin = (TextBox) FindName("txtShareLogin");
+        txtSharePassword = (PasswordBox) FindName("txtSharePassword");
+        shareFileLimit = (Slider) FindName("shareFileLimit");
+        smbFileSizeCombobox = (ComboBox) FindName("smbFileSizeCombobox");
+        txtShareIP = (TextBox) FindName("txtShareIP");
+        chkSetInternetState = (CheckBox) FindName("chkSetInternetState");
     }
 
     private static void SetReminderShown(object source, CancelEventArgs args)

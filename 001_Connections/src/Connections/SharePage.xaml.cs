@@ -26,7 +26,7 @@ namespace Connections
                 return;
             }
             bool showReminder = true;
-            await LoadContentAsync();
+            await InitializeStorageAsync();
             // A share from another app replaces the clipboard with a copy operation of the shared
             // files, so the user picks a destination by pasting; the rating prompt is then
             // suppressed.
@@ -75,9 +75,9 @@ namespace Connections
             {
                 string folder = NavigationContext.QueryString["folder"];
                 string uid = NavigationContext.QueryString["provider"];
-                // SingleOrDefault throws if two provider views share one UID; none matching gives
+                // SingleOrDefault throws if two provider views share one ProviderName; none matching gives
                 // null.
-                BaseProviderUI prvd = providerViews.SingleOrDefault(px => px.UID == uid);
+                BaseProviderUI prvd = providerViews.SingleOrDefault(px => px.ProviderName == uid);
                 if (prvd != null)
                 {
                     var idx = providerViews.IndexOf(prvd);
@@ -95,7 +95,7 @@ namespace Connections
                 {
                     string file = NavigationContext.QueryString["file"];
                     string uid = NavigationContext.QueryString["provider"];
-                    BaseProviderUI prvd = providerViews.SingleOrDefault(px => px.UID == uid);
+                    BaseProviderUI prvd = providerViews.SingleOrDefault(px => px.ProviderName == uid);
                     // For a file link with an unknown provider, the file is opened through a new
                     // local provider rather than failing.
                     if (prvd == null)

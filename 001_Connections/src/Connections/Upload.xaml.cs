@@ -27,7 +27,7 @@ namespace Connections
             ProgressGrid.Visibility = Visibility.Visible;
             StartPanel.Visibility = Visibility.Collapsed;
             await service.ConnectAsync();
-            await cacheService.InitializeAsync();
+            await cacheService.ConnectAsync();
 
             List<FileEntry2> files;
             files = await service.ListItemsAsync("");
@@ -45,7 +45,7 @@ namespace Connections
 
             try
             {
-                await copier.CopyAsync(progress);
+                await copier.DoWork(progress);
                 files = await service.ListItemsAsync("");
                 // The local folder is deleted only when the listing after the copy comes back
                 // empty, so files left behind by a partial run are kept.

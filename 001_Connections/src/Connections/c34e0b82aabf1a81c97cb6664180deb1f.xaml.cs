@@ -184,6 +184,21 @@ namespace Connections {
                 this.selectedFile = value;
             }
         }
+
+        /// <summary>
+        /// The provider view the file is in.
+        /// </summary>
+        public object Provider { get; set; }
+
+        /// <summary>
+        /// True when the file is on the phone.
+        /// </summary>
+        public bool IsLocal { get; set; }
+
+        /// <summary>
+        /// The position of the view to show.
+        /// </summary>
+        public int SelectedIndex { get; set; }
     }
 }
 #pragma warning restore 1591

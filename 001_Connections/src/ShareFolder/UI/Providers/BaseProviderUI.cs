@@ -303,5 +303,35 @@ namespace ShareFolder.UI.Providers
             if (Ready != null)
                 Ready(this, args);
         }
+
+        /// <summary>
+        /// Deletes the named file or folder of the current folder; a failure comes back as its
+        /// message instead of being thrown.
+        /// </summary>
+        public async Task<AsyncError> SwitchToAsync(FileType type, string name)
+        {
+            AsyncError result = new AsyncError();
+            try
+            {
+                string path = Provider.GetAccountName() + ResourceStrings.GetString(1709) + name;
+                if (type == FileType.File)
+                    await Provider.DeleteAsync(path);
+                else
+                    await Provider.RefreshItemAsync(path);
+            }
+            catch (Exception ex)
+            {
+                result.ErrorMessage = ex.Message;
+            }
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// The outcome of a provider view's operation: empty when it succeeded.
+    /// </summary>
+    public sealed class AsyncError
+    {
+        public string ErrorMessage { get; set; }
     }
 }

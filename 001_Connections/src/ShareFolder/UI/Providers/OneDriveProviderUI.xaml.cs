@@ -24,6 +24,8 @@ namespace ShareFolder.UI.Providers
     public partial class OneDriveProviderUI : BaseProviderUI
     {
         private  FileEntry2 selectedfile;
+        // The list's rows on one screen; thumbnails are fetched for two screens after a sort.
+        private const int screenShowItemCount = 10;
         public OneDriveProviderUI()
         {
             this.InitializeComponent();
@@ -89,6 +91,18 @@ namespace ShareFolder.UI.Providers
             // listing happens in RefreshAsync.
             return Task.FromResult(currentProvider != null);
 
+        }
+
+        /// <summary>
+        /// OneDrive has no pinned paths to open, so any request is ignored.
+        /// </summary>
+        public override Task OpenPathAsync(object parameter, string command)
+        {
+            return Task.CompletedTask;
+        }
+
+        public override void ClearView()
+        {
         }
 
         private async void btnSkyDrive_SessionChanged(object sender, LiveConnectSessionChangedEventArgs e)

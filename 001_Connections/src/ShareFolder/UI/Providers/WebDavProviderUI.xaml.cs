@@ -3,7 +3,6 @@ using Connections;
 using Microsoft.Live.Controls;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using ShareFolder.Converters;
 using ShareFolder.Resources;
 using System;
 using System.Collections.Generic;
