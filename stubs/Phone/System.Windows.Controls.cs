@@ -115,14 +115,27 @@ namespace System.Windows.Controls
         public string Text { get; set; } = "";
     }
 
+    /// <summary>Typing sets Text (null reads as empty), which a two-way binding hands on to its source.</summary>
     public class TextBox : Control
     {
-        public string Text { get; set; } = "";
+        private string text = "";
+
+        public string Text
+        {
+            get { return text; }
+            set { text = value ?? ""; XamlLoader.TargetChanged(this, nameof(Text)); }
+        }
     }
 
     public class PasswordBox : Control
     {
-        public string Password { get; set; } = "";
+        private string password = "";
+
+        public string Password
+        {
+            get { return password; }
+            set { password = value ?? ""; XamlLoader.TargetChanged(this, nameof(Password)); }
+        }
     }
 
     public class Button : ButtonBase
@@ -231,6 +244,7 @@ namespace System.Windows.Controls
     public class Frame : ContentControl
     {
         private readonly Stack<Uri> backStack = new Stack<Uri>();
+        private readonly Stack<object> backPages = new Stack<object>();
 
         public Uri Source { get; private set; }
 
@@ -259,29 +273,35 @@ namespace System.Windows.Controls
             if (Source != null)
             {
                 backStack.Push(Source);
+                backPages.Push(Content);
             }
-            return Show(source, NavigationMode.New);
+            return Show(source, NavigationMode.New, null);
         }
 
+        /// <summary>Shows again the page that was left, the same instance.</summary>
         public void GoBack()
         {
-            Show(backStack.Pop(), NavigationMode.Back);
+            Show(backStack.Pop(), NavigationMode.Back, backPages.Pop());
         }
 
         public JournalEntry RemoveBackEntry()
         {
-            return backStack.Count == 0 ? null : new JournalEntry(backStack.Pop());
+            if (backStack.Count == 0)
+            {
+                return null;
+            }
+            backPages.Pop();
+            return new JournalEntry(backStack.Pop());
         }
 
-        private bool Show(Uri source, NavigationMode mode)
+        private bool Show(Uri source, NavigationMode mode, object page)
         {
-            object page;
             try
             {
                 string path = source.OriginalString.Split('?')[0];
                 Type pageType = XamlLoader.FindViewClass(Application.Current.GetType().Assembly, path)
                     ?? throw new InvalidOperationException("No page has the view " + path + ".");
-                page = Activator.CreateInstance(pageType);
+                page = page ?? Activator.CreateInstance(pageType);
             }
             catch (Exception ex)
             {
@@ -303,6 +323,7 @@ namespace System.Windows.Controls
             Source = source;
             Navigated?.Invoke(this, args);
             (page as Page)?.RaiseNavigatedTo(args);
+            (page as FrameworkElement)?.RaiseLoaded();
             return true;
         }
     }

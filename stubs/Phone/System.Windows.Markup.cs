@@ -1,8 +1,9 @@
 // Stand-in for the phone platform (Silverlight's System.Windows.Markup) and its XAML reader: it
 // builds the objects a view names, sets the attributes their classes have, wires event attributes
-// to the root's handlers and remembers x:Name for FindName. Unknown attributes are skipped. An
-// attribute is converted to its property's type: enums, Uri, numbers ("Auto" is NaN), and the types
-// with a static Parse(string) (Thickness, GridLength, Brush).
+// to the root's handlers, remembers x:Name for FindName, binds "{Binding Path}" values to the
+// DataContext (Mode=TwoWay hands typed text back) and builds a list's item template per item.
+// Unknown attributes are skipped. An attribute is converted to its property's type: enums, Uri,
+// numbers ("Auto" is NaN), and the types with a static Parse(string) (Thickness, GridLength, Brush).
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Windows.Controls;
 using System.Xml.Linq;
 
 namespace System.Windows.Markup
@@ -147,11 +149,79 @@ namespace System.Windows.Markup
             }
         }
 
-        private static object Create(XElement element, object root)
+        /// <summary>Builds an element; a DataTemplate keeps its content to build for each item.</summary>
+        internal static object Create(XElement element, object root)
         {
             object instance = Activator.CreateInstance(ResolveType(element.Name));
+            if (instance is DataTemplate template)
+            {
+                template.Content = element.Elements().FirstOrDefault();
+                template.HandlerRoot = root;
+                return instance;
+            }
             Apply(instance, element, root);
             return instance;
+        }
+
+        /// <summary>A "{Binding Path, Mode=TwoWay}" written on an element's property.</summary>
+        internal sealed class Binding
+        {
+            public PropertyInfo Property;
+            public string Path;
+            public bool TwoWay;
+        }
+
+        /// <summary>Binds the element and those it holds to the data they now see.</summary>
+        internal static void DataContextChanged(FrameworkElement element)
+        {
+            foreach (Binding binding in element.Bindings)
+            {
+                object source = DataOf(element);
+                if (source != null)
+                {
+                    binding.Property.SetValue(element, ValueOf(source, binding.Path, binding.Property.PropertyType));
+                }
+            }
+            IEnumerable<object> children = element is Panel panel ? panel.Children
+                : element is ContentControl content ? new[] { content.Content }
+                : element is UserControl user ? new object[] { user.Content }
+                : Enumerable.Empty<object>();
+            foreach (FrameworkElement child in children.OfType<FrameworkElement>())
+            {
+                DataContextChanged(child);
+            }
+        }
+
+        /// <summary>Hands a value the user changed on to the source of its two-way binding.</summary>
+        internal static void TargetChanged(FrameworkElement element, string property)
+        {
+            object source = DataOf(element);
+            foreach (Binding binding in element.Bindings.Where(b => b.TwoWay && b.Property.Name == property && source != null))
+            {
+                PropertyInfo sourceProperty = source.GetType().GetProperty(binding.Path);
+                sourceProperty.SetValue(source, ValueOf(binding.Property.GetValue(element), null, sourceProperty.PropertyType));
+            }
+        }
+
+        /// <summary>The nearest DataContext from the element up through the ones holding it.</summary>
+        private static object DataOf(DependencyObject element)
+        {
+            for (; element != null; element = (element as FrameworkElement)?.Parent)
+            {
+                if ((element as FrameworkElement)?.DataContext != null)
+                {
+                    return ((FrameworkElement)element).DataContext;
+                }
+            }
+            return null;
+        }
+
+        private static object ValueOf(object source, string path, Type type)
+        {
+            object value = string.IsNullOrEmpty(path) || path == "." ? source : source.GetType().GetProperty(path).GetValue(source);
+            return value == null || type.IsInstanceOfType(value) ? value
+                : type == typeof(string) ? value.ToString()
+                : Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
         }
 
         private static void AddContent(object target, object content)
@@ -205,6 +275,17 @@ namespace System.Windows.Markup
                 return;
             }
             PropertyInfo property = target.GetType().GetProperty(name);
+            if (property != null && target is FrameworkElement bound && value.StartsWith("{Binding", StringComparison.Ordinal))
+            {
+                string[] parts = value.Substring("{Binding".Length).TrimEnd('}').Split(',').Select(part => part.Trim()).ToArray();
+                bound.Bindings.Add(new Binding
+                {
+                    Property = property,
+                    Path = parts.FirstOrDefault(part => !part.Contains('=')) ?? parts.FirstOrDefault(part => part.StartsWith("Path="))?.Substring(5),
+                    TwoWay = parts.Contains("Mode=TwoWay"),
+                });
+                return;
+            }
             if (property == null || !property.CanWrite || value.StartsWith("{", StringComparison.Ordinal))
             {
                 return;

@@ -168,7 +168,16 @@ namespace System.Windows
     {
         public string Name { get; set; }
 
-        public object DataContext { get; set; }
+        private object dataContext;
+
+        /// <summary>Setting it binds this element and the ones it holds to the new data.</summary>
+        public object DataContext
+        {
+            get { return dataContext; }
+            set { dataContext = value; XamlLoader.DataContextChanged(this); }
+        }
+
+        internal List<XamlLoader.Binding> Bindings { get; } = new List<XamlLoader.Binding>();
 
         public XmlLanguage Language { get; set; }
 
@@ -281,8 +290,17 @@ namespace System.Windows
 
     public enum VerticalAlignment { Top, Center, Bottom, Stretch }
 
+    /// <summary>The elements a view writes for each item of a list, made anew for each.</summary>
     public class DataTemplate : DependencyObject
     {
+        internal System.Xml.Linq.XElement Content { get; set; }
+
+        internal object HandlerRoot { get; set; }
+
+        public DependencyObject LoadContent()
+        {
+            return (DependencyObject)XamlLoader.Create(Content, HandlerRoot);
+        }
     }
 
     public class RoutedEventArgs : EventArgs

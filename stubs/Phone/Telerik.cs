@@ -128,7 +128,9 @@ namespace Telerik.Windows.Controls
 
         private RadDataBoundListBoxItem ItemFor(object dataItem, int index)
         {
-            return Adopt(this, new RadDataBoundListBoxItem { DataContext = dataItem, Content = dataItem, AssociatedDataItem = new DataSourceItem(dataItem, index) });
+            RadDataBoundListBoxItem item = Adopt(this, new RadDataBoundListBoxItem { Content = ItemTemplate?.LoadContent() ?? dataItem, AssociatedDataItem = new DataSourceItem(dataItem, index) });
+            item.DataContext = dataItem;
+            return item;
         }
 
         public void RaiseScrollStateChanged(ScrollStateChangedEventArgs e)
