@@ -193,7 +193,7 @@ namespace Connections
 					else
 					{
 						bool saved = await TransfertManager.Copy(new UploadTransfert { DestinationFile = this.FullPath + this.ProviderList.SelectedItem + ".jpg"}, this.pictureImage.Source as WriteableBitmap);
-						this.ReloadCurrentPath();
+						this.Refresh();
 						ShareWindow.IsOpen = false;
 					}
 				}
@@ -516,7 +516,7 @@ namespace Connections
 				}
 				else
 				{
-					ReloadCurrentProvider(e.IsLocal);
+					Refresh();
 				}
 			}
 		}

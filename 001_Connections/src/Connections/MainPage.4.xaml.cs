@@ -65,7 +65,7 @@ namespace Connections
                         if ((int)result == global::Connections.EmbeddedDataReader.ReadInt32(3748))
                         {
                             // The file is queued in the clipboard manager first because
-                            // DeleteItemsAsync deletes whatever items that manager holds.
+                            // DeleteFilesAsync deletes whatever items that manager holds.
                             this.Owner.clipboardManager.SelectSingleFile(this.Context.SelectedFile);
                             // The current title is passed along with the delete call, which is
                             // awaited so that progress shows before completion.

@@ -76,16 +76,6 @@ namespace Connections
             get { return SelectedProvider().Provider.GetAccountName() + ResourceStrings.GetString(1709); }
         }
 
-        private void ReloadCurrentPath()
-        {
-            Refresh();
-        }
-
-        private void ReloadCurrentProvider(bool isLocal)
-        {
-            Refresh();
-        }
-
         private async void PickAndShare()
         {
             // A failed download is swallowed, and pendingShareFiles then keeps whatever value it

@@ -191,11 +191,6 @@ namespace Connections {
         public object Provider { get; set; }
 
         /// <summary>
-        /// True when the file is on the phone.
-        /// </summary>
-        public bool IsLocal { get; set; }
-
-        /// <summary>
         /// The position of the view to show.
         /// </summary>
         public int SelectedIndex { get; set; }
