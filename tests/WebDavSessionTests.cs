@@ -61,6 +61,9 @@ namespace ShareFolder.Tests
             Assert.Equal(5, file.Length);
             Assert.True(Math.Abs((DateTime.Now - file.LastModifiedTime).TotalHours) < 1);
             Assert.True(items.Single(i => i.Name == "sub").IsFolder);
+            var root = await session.ListFolderAsync("");
+            Assert.True(root.Single(i => i.Name == folder).IsFolder);
+            Assert.DoesNotContain(root, i => i.Name == "" || i.Name == Environment.GetEnvironmentVariable("WEBDAV_ROOT"));
         }
 
         [Fact]
