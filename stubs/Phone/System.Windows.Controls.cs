@@ -243,8 +243,8 @@ namespace System.Windows.Controls
     /// </summary>
     public class Frame : ContentControl
     {
-        private readonly Stack<Uri> backStack = new Stack<Uri>();
-        private readonly Stack<object> backPages = new Stack<object>();
+        /// <summary>The pages left, newest first, each with the URI it was shown for.</summary>
+        private readonly Stack<(Uri Source, object Page)> backStack = new Stack<(Uri Source, object Page)>();
 
         public Uri Source { get; private set; }
 
@@ -252,9 +252,9 @@ namespace System.Windows.Controls
         {
             get
             {
-                foreach (Uri uri in backStack)
+                foreach ((Uri Source, object Page) entry in backStack)
                 {
-                    yield return new JournalEntry(uri);
+                    yield return new JournalEntry(entry.Source);
                 }
             }
         }
@@ -272,8 +272,7 @@ namespace System.Windows.Controls
         {
             if (Source != null)
             {
-                backStack.Push(Source);
-                backPages.Push(Content);
+                backStack.Push((Source, Content));
             }
             return Show(source, NavigationMode.New, null);
         }
@@ -281,17 +280,13 @@ namespace System.Windows.Controls
         /// <summary>Shows again the page that was left, the same instance.</summary>
         public void GoBack()
         {
-            Show(backStack.Pop(), NavigationMode.Back, backPages.Pop());
+            (Uri Source, object Page) entry = backStack.Pop();
+            Show(entry.Source, NavigationMode.Back, entry.Page);
         }
 
         public JournalEntry RemoveBackEntry()
         {
-            if (backStack.Count == 0)
-            {
-                return null;
-            }
-            backPages.Pop();
-            return new JournalEntry(backStack.Pop());
+            return backStack.Count == 0 ? null : new JournalEntry(backStack.Pop().Source);
         }
 
         private bool Show(Uri source, NavigationMode mode, object page)

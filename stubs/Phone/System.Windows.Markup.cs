@@ -174,29 +174,38 @@ namespace System.Windows.Markup
         /// <summary>Binds the element and those it holds to the data they now see.</summary>
         internal static void DataContextChanged(FrameworkElement element)
         {
-            foreach (Binding binding in element.Bindings)
+            object source = DataOf(element);
+            if (source != null)
             {
-                object source = DataOf(element);
-                if (source != null)
+                foreach (Binding binding in element.Bindings)
                 {
                     binding.Property.SetValue(element, ValueOf(source, binding.Path, binding.Property.PropertyType));
                 }
             }
-            IEnumerable<object> children = element is Panel panel ? panel.Children
-                : element is ContentControl content ? new[] { content.Content }
-                : element is UserControl user ? new object[] { user.Content }
-                : Enumerable.Empty<object>();
-            foreach (FrameworkElement child in children.OfType<FrameworkElement>())
+            foreach (FrameworkElement child in ChildrenOf(element).OfType<FrameworkElement>())
             {
                 DataContextChanged(child);
             }
+        }
+
+        /// <summary>The elements an element holds: a panel's children, or its content.</summary>
+        internal static IEnumerable<object> ChildrenOf(DependencyObject element)
+        {
+            return element is Panel panel ? panel.Children
+                : element is ContentControl content ? new[] { content.Content }
+                : element is UserControl user ? new object[] { user.Content }
+                : Enumerable.Empty<object>();
         }
 
         /// <summary>Hands a value the user changed on to the source of its two-way binding.</summary>
         internal static void TargetChanged(FrameworkElement element, string property)
         {
             object source = DataOf(element);
-            foreach (Binding binding in element.Bindings.Where(b => b.TwoWay && b.Property.Name == property && source != null))
+            if (source == null)
+            {
+                return;
+            }
+            foreach (Binding binding in element.Bindings.Where(b => b.TwoWay && b.Property.Name == property))
             {
                 PropertyInfo sourceProperty = source.GetType().GetProperty(binding.Path);
                 sourceProperty.SetValue(source, ValueOf(binding.Property.GetValue(element), null, sourceProperty.PropertyType));

@@ -207,11 +207,7 @@ namespace Telerik.Windows.Controls
         /// <summary>The element's descendants (children of panels, contents) that are a T.</summary>
         public static IEnumerable<T> ChildrenOfType<T>(this DependencyObject element)
         {
-            IEnumerable<object> children = element is Panel panel ? panel.Children
-                : element is ContentControl content ? new[] { content.Content }
-                : element is UserControl user ? new[] { user.Content }
-                : Enumerable.Empty<object>();
-            foreach (DependencyObject child in children.OfType<DependencyObject>())
+            foreach (DependencyObject child in System.Windows.Markup.XamlLoader.ChildrenOf(element).OfType<DependencyObject>())
             {
                 if (child is T match)
                 {
