@@ -12,16 +12,17 @@ namespace ShareFolder.Tests
 {
     /// <summary>
     /// Runs against the WebDAV server that .ci/run starts; its address and account come from
-    /// WEBDAV_HOST, WEBDAV_PORT, WEBDAV_USER and WEBDAV_PASSWORD.
+    /// WEBDAV_HOST, WEBDAV_PORT, WEBDAV_NOROOT_PORT, WEBDAV_USER and WEBDAV_PASSWORD.
     /// </summary>
     public class WebDavSessionTests
     {
-        internal static WebDavSession NewSession()
+        internal static WebDavSession NewSession(bool emptyRoot = false)
         {
+            // The second server (WEBDAV_NOROOT_PORT) serves the same files at its root.
             return new WebDavSession(
                 Environment.GetEnvironmentVariable("WEBDAV_HOST") ?? "127.0.0.1",
-                int.Parse(Environment.GetEnvironmentVariable("WEBDAV_PORT") ?? "80"),
-                false, Environment.GetEnvironmentVariable("WEBDAV_ROOT") ?? "",
+                int.Parse(Environment.GetEnvironmentVariable(emptyRoot ? "WEBDAV_NOROOT_PORT" : "WEBDAV_PORT") ?? "80"),
+                false, emptyRoot ? "" : Environment.GetEnvironmentVariable("WEBDAV_ROOT") ?? "",
                 Environment.GetEnvironmentVariable("WEBDAV_USER"),
                 Environment.GetEnvironmentVariable("WEBDAV_PASSWORD"));
         }
@@ -64,6 +65,7 @@ namespace ShareFolder.Tests
             var root = await session.ListFolderAsync("");
             Assert.True(root.Single(i => i.Name == folder).IsFolder);
             Assert.DoesNotContain(root, i => i.Name == "" || i.Name == Environment.GetEnvironmentVariable("WEBDAV_ROOT"));
+            Assert.Equal(new[] { "a b é.txt", "sub" }, (await NewSession(emptyRoot: true).ListFolderAsync(folder)).Select(i => i.Name).OrderBy(n => n, StringComparer.Ordinal));
         }
 
         [Fact]

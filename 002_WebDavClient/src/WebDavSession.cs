@@ -48,10 +48,10 @@ namespace WebDavClient
         {
             try
             {
-                // The path is built as host:port/root/url. Backslashes are turned into forward
-                // slashes before the scheme is added, so a Windows-style root or path still gives
-                // a valid URI.
-                var requestUri = string.Format("{0}:{1}/{2}/{3}", this.host, this.port, this.rootPath, url);
+                // The path is built as host:port/root/url, or host:port/url when the root is
+                // empty. Backslashes are turned into forward slashes before the scheme is added,
+                // so a Windows-style root or path still gives a valid URI.
+                var requestUri = string.Format("{0}:{1}/{2}{3}", this.host, this.port, string.IsNullOrEmpty(this.rootPath) ? "" : this.rootPath + "/", url);
                 requestUri = requestUri.Replace(@"\", @"/");
                 requestUri = (this.useSsl ? "https://" : "http://") + requestUri;
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(requestUri);
