@@ -90,19 +90,25 @@ namespace ShareFolder.Tests
             page.ProviderList.ViewportItems[index].ChildrenOfType<RadImageButton>().Single(button => (string)button.Content == direction).RaiseClick();
         }
 
+        private static void SwitchOff(ProviderSettingsPage page, int index)
+        {
+            page.ProviderList.ViewportItems[index].ChildrenOfType<System.Windows.Controls.CheckBox>().Single().IsChecked = false;
+        }
+
         private static IEnumerable<string> Shown(ProviderSettingsPage page)
         {
             return ((IEnumerable<ProviderSetting>)page.ProviderList.ItemsSource).Select(p => p.ClassName).ToList();
         }
 
         [Fact]
-        public void ProviderSettings_MoveProvidersWithinTheList_SaveTheOrder_OrCancel()
+        public void ProviderSettings_MoveAndSwitchOffProviders_SaveTheOrderAndActive_OrCancel()
         {
             var saved = App.Settings.ProviderSettings.Select(p => p.ClassName).ToList();
             var page = Open<ProviderSettingsPage>("/Settings.xaml");
             Assert.Equal(saved, Shown(page));
             Assert.Equal(string.Format(AppResources.msgFreeSpace, store.AvailableFreeSpace / 1024 / 1024), page.FreeSpaceText.Text);
 
+            SwitchOff(page, 0);
             Move(page, 0, "up");
             Move(page, 5, "down");
             Assert.Equal(saved, Shown(page));
@@ -114,15 +120,18 @@ namespace ShareFolder.Tests
             Tap(page, 1);
             Assert.IsType<MainPage>(App.RootFrame.Content);
             Assert.Equal(saved, App.Settings.ProviderSettings.Select(p => p.ClassName));
+            Assert.All(App.Settings.ProviderSettings, p => Assert.True(p.Active));
             Assert.False(store.FileExists("settingsP.xml"));
 
             page = Open<ProviderSettingsPage>("/Settings.xaml");
+            SwitchOff(page, 0);
             Move(page, 0, "down");
             Move(page, 5, "up");
             Tap(page, 0);
             Assert.IsType<MainPage>(App.RootFrame.Content);
             Assert.Equal(moved, App.Settings.ProviderSettings.Select(p => p.ClassName));
             Assert.Equal(moved, ProviderConfig.Load().ProviderSettings.Select(p => p.ClassName));
+            Assert.Equal(moved.Select(name => name != saved[0]), ProviderConfig.Load().ProviderSettings.Select(p => p.Active));
             Assert.True(App.NeedToReloadProviders);
         }
 

@@ -340,7 +340,7 @@ namespace System.Windows.Controls.Primitives
     {
         private bool? isChecked = false;
 
-        /// <summary>Setting it to true raises Checked.</summary>
+        /// <summary>A change is handed on to its two-way bindings; setting it to true raises Checked.</summary>
         public bool? IsChecked
         {
             get { return isChecked; }
@@ -351,6 +351,7 @@ namespace System.Windows.Controls.Primitives
                     return;
                 }
                 isChecked = value;
+                XamlLoader.TargetChanged(this, nameof(IsChecked));
                 if (value == true)
                 {
                     Checked?.Invoke(this, new RoutedEventArgs { OriginalSource = this });

@@ -1,7 +1,8 @@
 // Stand-in for the phone platform (Silverlight's System.Windows.Markup) and its XAML reader: it
 // builds the objects a view names, sets the attributes their classes have, wires event attributes
 // to the root's handlers, remembers x:Name for FindName, binds "{Binding Path}" values to the
-// DataContext (Mode=TwoWay hands typed text back) and builds a list's item template per item.
+// DataContext (Mode=TwoWay hands typed text and checks back) and builds a list's item template per
+// item.
 // Unknown attributes are skipped. An attribute is converted to its property's type: enums, Uri,
 // numbers ("Auto" is NaN), and the types with a static Parse(string) (Thickness, GridLength, Brush).
 using System.Collections;
