@@ -36,8 +36,20 @@ namespace Microsoft.Phone.Controls
         }
     }
 
+    /// <summary>Selects its first item when items are added and none is selected; clearing the items clears the selection.</summary>
     public class Pivot : Selector
     {
+        internal override void OnItemsChanged()
+        {
+            if (Items.Count == 0)
+            {
+                SelectedItem = null;
+            }
+            else if (SelectedItem == null)
+            {
+                SelectedItem = Items[0];
+            }
+        }
     }
 
     public class PivotItem : ContentControl

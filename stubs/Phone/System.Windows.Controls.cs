@@ -47,24 +47,67 @@ namespace System.Windows.Controls
         }
     }
 
-    /// <summary>A panel's children; each one added gets the panel as its parent.</summary>
-    public sealed class UIElementCollection : Collection<UIElement>
+    /// <summary>Elements held by an owner; each one added gets the owner as its parent.</summary>
+    public abstract class PresentationFrameworkCollection<T> : Collection<T>
     {
         private readonly DependencyObject owner;
 
-        internal UIElementCollection(DependencyObject owner)
+        internal PresentationFrameworkCollection(DependencyObject owner)
         {
             this.owner = owner;
         }
 
-        protected override void InsertItem(int index, UIElement item)
+        protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, FrameworkElement.Adopt(owner, item));
+            Changed();
         }
 
-        protected override void SetItem(int index, UIElement item)
+        protected override void SetItem(int index, T item)
         {
             base.SetItem(index, FrameworkElement.Adopt(owner, item));
+            Changed();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            base.RemoveItem(index);
+            Changed();
+        }
+
+        protected override void ClearItems()
+        {
+            base.ClearItems();
+            Changed();
+        }
+
+        /// <summary>Runs after the collection changed.</summary>
+        internal virtual void Changed()
+        {
+        }
+    }
+
+    /// <summary>A panel's children.</summary>
+    public sealed class UIElementCollection : PresentationFrameworkCollection<UIElement>
+    {
+        internal UIElementCollection(DependencyObject owner) : base(owner)
+        {
+        }
+    }
+
+    /// <summary>An ItemsControl's items; a change is handed on to the control.</summary>
+    public sealed class ItemCollection : PresentationFrameworkCollection<object>
+    {
+        private readonly ItemsControl owner;
+
+        internal ItemCollection(ItemsControl owner) : base(owner)
+        {
+            this.owner = owner;
+        }
+
+        internal override void Changed()
+        {
+            owner.OnItemsChanged();
         }
     }
 
@@ -170,16 +213,26 @@ namespace System.Windows.Controls
     /// <summary>Items holds the items added one by one; ItemsSource, when set, is what is shown.</summary>
     public class ItemsControl : Control
     {
-        public List<object> Items { get; } = new List<object>();
+        public ItemsControl()
+        {
+            Items = new ItemCollection(this);
+        }
+
+        public ItemCollection Items { get; }
 
         public IEnumerable ItemsSource { get; set; }
 
         public DataTemplate ItemTemplate { get; set; }
 
         /// <summary>The items shown: those of ItemsSource when it is set, else Items.</summary>
-        internal List<object> Shown
+        internal IList<object> Shown
         {
-            get { return ItemsSource?.Cast<object>().ToList() ?? Items; }
+            get { return ItemsSource?.Cast<object>().ToList() ?? (IList<object>)Items; }
+        }
+
+        /// <summary>Runs after Items changed.</summary>
+        internal virtual void OnItemsChanged()
+        {
         }
     }
 

@@ -104,9 +104,25 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class RadDataBoundListBox : RadVirtualizingDataControl
     {
+        private DataVirtualizationMode dataVirtualizationMode;
+
         public bool IsCheckModeActive { get; set; }
 
-        public DataVirtualizationMode DataVirtualizationMode { get; set; }
+        /// <summary>Setting a mode other than None makes the list ask for its items: it raises DataRequested.</summary>
+        public DataVirtualizationMode DataVirtualizationMode
+        {
+            get { return dataVirtualizationMode; }
+            set
+            {
+                dataVirtualizationMode = value;
+                if (value != DataVirtualizationMode.None)
+                {
+                    DataRequested?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        public event EventHandler DataRequested;
 
         public System.Collections.IList SelectedItems { get; } = new System.Collections.Generic.List<object>();
 

@@ -132,7 +132,7 @@ namespace Connections
 
         public async Task CopyAsync(string sourcePath, string targetPath)
         {
-            await client.CopyAsync(sourcePath, targetPath);
+            await client.MoveAsync(sourcePath, targetPath);
         }
 
         /// <summary>

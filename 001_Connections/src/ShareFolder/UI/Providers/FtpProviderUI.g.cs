@@ -4,7 +4,7 @@ namespace ShareFolder.UI.Providers {
     
     
     /// <summary>
-    /// The part of FtpProviderUI that its view (FtpProviderUI.xaml, not in the tree) gives.
+    /// The part of FtpProviderUI that its view (FtpProviderUI.xaml) gives.
     /// </summary>
     public partial class FtpProviderUI {
         

@@ -4,7 +4,7 @@ namespace ShareFolder.UI.Providers {
     
     
     /// <summary>
-    /// The part of PhoneProviderUI that its view (PhoneProviderUI.xaml, not in the tree) gives.
+    /// The part of PhoneProviderUI that its view (PhoneProviderUI.xaml) gives.
     /// </summary>
     public partial class PhoneProviderUI {
         

@@ -4,7 +4,7 @@ namespace ShareFolder.UI.Providers {
     
     
     /// <summary>
-    /// The part of WebDavProviderUI that its view (WebDavProviderUI.xaml, not in the tree) gives.
+    /// The part of WebDavProviderUI that its view (WebDavProviderUI.xaml) gives.
     /// </summary>
     public partial class WebDavProviderUI {
         
