@@ -130,8 +130,9 @@ namespace ShareFolder.Tests
             Tap(page, 0);
             Assert.IsType<MainPage>(App.RootFrame.Content);
             Assert.Equal(moved, App.Settings.ProviderSettings.Select(p => p.ClassName));
-            Assert.Equal(moved, ProviderConfig.Load().ProviderSettings.Select(p => p.ClassName));
-            Assert.Equal(moved.Select(name => name != saved[0]), ProviderConfig.Load().ProviderSettings.Select(p => p.Active));
+            var loaded = ProviderConfig.Load().ProviderSettings;
+            Assert.Equal(moved, loaded.Select(p => p.ClassName));
+            Assert.Equal(moved.Select(name => name != saved[0]), loaded.Select(p => p.Active));
             Assert.True(App.NeedToReloadProviders);
         }
 
