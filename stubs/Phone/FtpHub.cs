@@ -207,11 +207,14 @@ namespace FtpHub
             Raise(() => (ok ? Deleted : DeleteFailed)?.Invoke(this, EventArgs.Empty));
         }
 
-        /// <summary>Asks the server again for the file or folder at the path: it fails when the
-        /// item is gone.</summary>
+        /// <summary>Removes the folder at the path, with what it holds.</summary>
         public async Task RefreshAsync(string path)
         {
-            var ok = await TryAsync(async () => await client.FileExists(path) || await client.DirectoryExists(path));
+            var ok = await TryAsync(async () =>
+            {
+                await client.DeleteDirectory(path);
+                return true;
+            });
             Raise(() => (ok ? Refreshed : RefreshFailed)?.Invoke(this, EventArgs.Empty));
         }
 

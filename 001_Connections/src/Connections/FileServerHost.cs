@@ -35,7 +35,7 @@ namespace Connections
         int available;
 
         // 控制.
-        SemaphoreSlim semaphore = new SemaphoreSlim(2);
+        SemaphoreSlim semaphore = new SemaphoreSlim(1);
 
         // 运行状态.
         public bool IsRunning { get; set; }
@@ -88,9 +88,9 @@ namespace Connections
             int startIndex = 0;
             long endIndexTemp = file.FileSize;
             bool hasRange = false;
-            // For example, "bytes=100-" gives a start of 100 and an end of the file size, while
-            // "bytes=100-199" gives an end of 199. A start above the size or an end below the
-            // start drops back to the whole file.
+            // The end is exclusive. For example, "bytes=100-" gives a start of 100 and an end of
+            // the file size, while "bytes=100-199" gives an end of 200. A start above the size or
+            // an end below the start drops back to the whole file.
             if (request.Headers.ContainsKey("Range"))
             {
                 var range = request.Headers["Range"].Replace("bytes=", "");
@@ -105,7 +105,7 @@ namespace Connections
                     hasRange = int.TryParse(rangeArr[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out endValue)
                         && endValue >= startIndex;
                     if (hasRange)
-                        endIndexTemp = Math.Min((long)endValue, (long)file.FileSize);
+                        endIndexTemp = Math.Min((long)endValue + 1, (long)file.FileSize);
                 }
             }
 
@@ -114,8 +114,8 @@ namespace Connections
                 rangeEnd = endIndexTemp;
                 sent = startIndex;
 
-                // The header states the range and the total implied by the range end.
-                response.Headers["Content-Range"] = string.Format("bytes {0}-{1}/{2}", startIndex, rangeEnd, rangeEnd + 1);
+                // The header states the range's first and last byte and the file's size.
+                response.Headers["Content-Range"] = string.Format("bytes {0}-{1}/{2}", startIndex, rangeEnd - 1, file.FileSize);
 
                 response.Status = HttpStatusCode.PartialContent;
                 response.SendHeaders(rangeEnd - startIndex);
@@ -126,7 +126,7 @@ namespace Connections
                 rangeEnd = file.FileSize;
             }
 
-            var doneEvent = new AutoResetEvent(true);
+            var doneEvent = new AutoResetEvent(false);
 
             // Stops at the range end, on cancellation, on a read error, or when a read returns
             // nothing.
@@ -145,12 +145,13 @@ namespace Connections
 
                     stream.Seek(sent, SeekOrigin.Begin);
                     // 读取文件.
-                    count = stream.Read(buffer, 0, buffer.Length);
+                    count = stream.Read(buffer, 0, (int)Math.Min(buffer.Length, rangeEnd - sent));
 
                     semaphore.Release();
                 }
                 catch (Exception)
                 {
+                    semaphore.Release();
                     available -= 1;
                     break;
                 }

@@ -80,14 +80,14 @@ namespace Connections
         {
             get
             {
-                return false;
+                return isConnected;
             }
         }
 
 
         private void OnFileDownloadFailed(object sender, LogEventArgs e)
         {
-            hasError = false;
+            hasError = true;
             // Last<string>() throws InvalidOperationException when the session log is empty.
             lastError = connection.Session.Logs.Last<string>();
             operationDone.Set();
@@ -95,8 +95,8 @@ namespace Connections
 
         private void OnConnected(object sender, EventArgs e)
         {
-            isConnected = false;
-            hasError = true;
+            isConnected = true;
+            hasError = false;
             operationDone.Set();
         }
 
@@ -135,7 +135,7 @@ namespace Connections
 
         private void OnDirectoryListFailed(object sender, LogEventArgs e)
         {
-            hasError = false;
+            hasError = true;
             lastError = lastError = connection.Session.Logs.Last<string>();
             operationDone.Set();
         }
@@ -149,7 +149,7 @@ namespace Connections
 
         private void OnLoginFailed(object sender, StatusEventArgs e)
         {
-            hasError = false;
+            hasError = true;
             lastError = connection.Session.Logs.Last<string>();
             operationDone.Set();
         }
@@ -170,7 +170,7 @@ namespace Connections
 
         private void OnOperationFailed(object sender, EventArgs e)
         {
-            hasError = false;
+            hasError = true;
             lastError = connection.Session.Logs.Last<string>();
             operationDone.Set();
         }
@@ -379,8 +379,7 @@ namespace Connections
 
         public async Task<Stream> DownloadAsync(FileEntry2 file, IProgress<DownloadProgress> progress, CancellationToken cancellationToken, bool overwrite)
         {
-            // Only the stored Path is used, prefixed with "/"; FileName is not appended.
-            return await DownloadAsync($"/{file.Path}", progress, cancellationToken, overwrite);
+            return await DownloadAsync(string.IsNullOrEmpty(file.Path) ? file.FileName : $"{file.Path}/{file.FileName}", progress, cancellationToken, overwrite);
         }
 
 
@@ -426,9 +425,8 @@ namespace Connections
 
         public async Task FlushCacheAsync()
         {
-            // Unlike the other operations, this returns without waiting on operationDone. The
-            // Flushed or FlushFailed signal stays pending and is consumed by the next WaitOne.
             await connection.FlushAsync();
+            operationDone.WaitOne();
         }
 
         /// <summary>

@@ -159,7 +159,7 @@ namespace Connections
                 view.SetTitle(AppResources.SelectFilesMsgText);
             else if (!destinationProviderUI.CanOperate)
                 view.SetTitle(ResourceStrings.GetString(2030));
-            else if (clipBoard.FilesProvider == destinationProviderUI && clipBoard.FilesProvider == destinationProviderUI.Provider && clipBoard.Path == destinationProviderUI.Provider.GetAccountName())
+            else if (clipBoard.ProviderUI == destinationProviderUI && clipBoard.FilesProvider == destinationProviderUI.Provider && clipBoard.Path == destinationProviderUI.Provider.GetAccountName())
                 view.SetTitle(AppResources.DiffDestinationMsgText);
             else
             {
@@ -254,11 +254,11 @@ namespace Connections
         }
         public void CancelOperation()
         {
-            // The target is picked from the last loadStatus that was set. OpenningFile has no case
-            // here, so a cancel during an open goes nowhere through this method.
+            // The target is picked from the last loadStatus that was set.
             switch (loadStatus)
             {
                 case LoadStatus.CopyingFiles:
+                case LoadStatus.OpenningFile:
                     fileCopier.Cancel();
                     break;
                 case LoadStatus.DeletingFiles:
@@ -318,7 +318,7 @@ namespace Connections
                 else
                     await providerUI.Provider.CopyAsync(sourceName, destinationName);
 
-                someFile.FileName = name;
+                someFile.FileName = name.Trim();
             }
             catch (Exception ex)
             {

@@ -125,7 +125,7 @@ namespace Connections
             if (!provider.IsConnected)
             {
                 imageURL = provider.GetAccountName() + "/" + images[currentIndex].FileName;
-                return await provider.OpenReadAsync(imageURL, TransferMode.Default, null);
+                return await provider.OpenReadAsync(imageURL, TransferMode.Read, null);
             }
 
             // For OneDriveService the file id is used with a request for the large rendition;

@@ -65,11 +65,10 @@ namespace Connections
         /// </summary>
         private async Task DeleteSourcesAsync(List<FileEntry2> Items, bool DeleteFromSource, CancellationToken Token)
         {
-            IEnumerable<FileEntry2> DirectoryItems = Items.Where(subfolder => subfolder.IsDirectory == true); //取得选中的文件夹成员
-            // Keeps every entry that is not a directory or is not named StaticConfig.shareFolder,
-            // so the only entry left out is a directory with that name.
-            IEnumerable<FileEntry2> FileItems = Items.Where(subNotfolder => subNotfolder.IsDirectory == false || subNotfolder.FileName != StaticConfig.shareFolder); //取得选中的文件成员，并且禁止删除分享文件夹
-            foreach (var CurrentFile in DirectoryItems)
+            IEnumerable<FileEntry2> FileItems = Items.Where(subNotfolder => subNotfolder.IsDirectory == false); //取得选中的文件成员
+            // Leaves out the share folder and the back entry that every child listing holds.
+            IEnumerable<FileEntry2> DirectoryItems = Items.Where(subfolder => subfolder.IsDirectory == true && subfolder.FileName != StaticConfig.shareFolder && subfolder.FileName != ResourceStrings.GetString(2067)); //取得选中的文件夹成员，并且禁止删除分享文件夹
+            foreach (var CurrentFile in FileItems)
             {
                 StatusLabel.Text = ShareFolder.Resources.AppResources.DeletingText + CurrentFile.FileName;
                 // OneDrive items are addressed by Id; other providers by Path, a backslash and
@@ -85,7 +84,7 @@ namespace Connections
                 // progress is never left half handled.
                 if (cts.IsCancellationRequested) { return; }
             }
-            foreach (var NextFile in FileItems)
+            foreach (var NextFile in DirectoryItems)
             {
                 // Checked before each item, so a cancel stops the loop before any further provider
                 // call.

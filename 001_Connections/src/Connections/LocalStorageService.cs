@@ -208,9 +208,7 @@ namespace Connections
                             throw new Exception("Invalid File Name, Chars are missing");
                         }
                     }
-                    // Write mode opens the stream read-only even though the file may be newly
-                    // created.
-                    accessMode = FileAccessMode.Read;
+                    accessMode = FileAccessMode.ReadWrite;
                     break;
                 case TransferMode.ReadWrite:
                     file = await folder.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);

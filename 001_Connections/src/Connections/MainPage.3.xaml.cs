@@ -109,7 +109,7 @@ namespace Connections
                 await clipboardManager.CreateFolderAsync(PathTextBox.Text);
             }
 
-            FooterGrid.Visibility = Visibility.Visible;
+            FooterGrid.Visibility = Visibility.Collapsed;
             LocationPivot.Visibility = Visibility.Visible;
             UpdateAppBar(true);
         }

@@ -38,8 +38,8 @@ namespace Connections
                 }
             }
 
-            // Null means no Wi-Fi adapter has an address, which leaves the source below as just
-            // "/videofeed".
+            // Null means no Wi-Fi adapter has an address, which leaves the source below with no
+            // host.
             return null;
         }
 
@@ -56,7 +56,7 @@ namespace Connections
                 String ip = GetIP();
                 mediaPlayer = new MediaPlayer();
                 mediaPlayer.AutoLoad = true;
-                mediaPlayer.Source = new System.Uri(String.Format("{0}/videofeed", ip));
+                mediaPlayer.Source = new System.Uri(String.Format("http://{0}:{1}/videofeed", ip, (ushort)EmbeddedDataReader.ReadInt32(2392)));
                 mediaPlayer.SetValue(Grid.RowProperty, 0);
                 ContentGrid.Children.Add(this.mediaPlayer);
             }

@@ -157,8 +157,7 @@ namespace ShareFolder.UI.Providers
 			if ((menuedItem.FileName == ResourceStrings.GetString(2067)) || (menuedItem.IsMenuEnabled == false))
 				e.Cancel = true;
 
-            // Open is offered only for folders. Files are opened by selecting them in the list.
-            OpenMenuItem.Visibility = menuedItem.IsFile ? Visibility.Collapsed : Visibility.Visible;
+            OpenMenuItem.Visibility = menuedItem.IsFile ? Visibility.Visible : Visibility.Collapsed;
         }
 
 		private void mnuRenameRemote_Tapped(object sender, Telerik.Windows.Controls.ContextMenuItemSelectedEventArgs e)

@@ -52,8 +52,7 @@ namespace ShareFolder.UI.Providers
             this.StatsText.Text = String.Format(AppResources.StatsText, 
                 fileNews.Where(s => s.IsFile).Count(), 
                 fileNews.Where(s => s.IsDirectory && s.FileName != "..").Count());
-            // CanOperate is cleared before the new list is set and before ready is raised.
-            this.CanOperate = false;
+            this.CanOperate = true;
             this.SetFileList(fileNews);
             this.RaiseReady(new ClipboardClearEventArgs());
         }
