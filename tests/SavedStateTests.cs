@@ -133,6 +133,27 @@ namespace ShareFolder.Tests
         }
 
         [Fact]
+        public void LegacyFiles_ThatCannotBeRead_AreKept()
+        {
+            var legacyFiles = new[] { "smb_srv.xml", "ftp_srv.xml", "Connections.xml" };
+            foreach (var legacy in legacyFiles)
+            {
+                using var stream = store.OpenFile(legacy, FileMode.Create);
+                stream.Write(new byte[] { (byte)'<', (byte)'x' });
+            }
+
+            ServiceConnectionStore.LoadConnections();
+            ConnectionStore.LoadConnections();
+            ConnectionRegistry.Initialize();
+
+            Assert.Empty(ServiceConnectionStore.Connections);
+            Assert.Empty(ConnectionStore.Connections);
+            Assert.Empty(ConnectionRegistry.Connections);
+            Assert.All(legacyFiles, legacy => Assert.True(store.FileExists(legacy)));
+            Assert.All(new[] { "sbm_con.xml", "dav_con.xml", "Connections.conf" }, current => Assert.False(store.FileExists(current)));
+        }
+
+        [Fact]
         public void DownloadLocations_AreSavedAndReloaded_AndADamagedFileGivesNone()
         {
             LocationStore.LoadLocations();

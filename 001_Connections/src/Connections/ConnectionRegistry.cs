@@ -58,20 +58,22 @@ namespace Connections
             }
             else if (isolated.FileExists("Connections.xml"))
             {
-                // "legacy" connections storage file, handles storing sensitive data as plaintext
-                LoadPlainConnFile(isolated);
+                // "legacy" connections storage file, handles storing sensitive data as plaintext;
+                // one that cannot be read is kept
+                if (LoadPlainConnFile(isolated))
+                {
+                    // Save connections to new .conf format
+                    SaveConnections();
 
-                // Save connections to new .conf format
-                SaveConnections();
-
-                // Remove legacy connections storage file
-                isolated.DeleteFile("Connections.xml");
+                    // Remove legacy connections storage file
+                    isolated.DeleteFile("Connections.xml");
+                }
             }
         }
 
-        private static void LoadPlainConnFile(IsolatedStorageFile isolated)
+        private static bool LoadPlainConnFile(IsolatedStorageFile isolated)
         {
-            // Any exception while reading the legacy file is ignored, and Connections stays as it
+            // Any exception while reading the legacy file gives false, and Connections stays as it
             // was. Called from Initialize, that is an empty collection.
             try
             {
@@ -94,7 +96,8 @@ namespace Connections
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { return false; }
+            return true;
         }
 
         /// <summary>

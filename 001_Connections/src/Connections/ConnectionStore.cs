@@ -62,15 +62,16 @@ namespace Connections
             else if (storage.FileExists("ftp_srv.xml"))
             {
                 // Loading, then saving, then deleting must stay in this order. The old file is
-                // removed only after dav_con.xml has been written. If the legacy read fails
-                // silently, an empty dav_con.xml is saved and the old file is still deleted.
-                LoadLegacyConnections(storage);
-                SaveConnections();
-                storage.DeleteFile("ftp_srv.xml");
+                // removed only after dav_con.xml has been written, and kept when it cannot be read.
+                if (LoadLegacyConnections(storage))
+                {
+                    SaveConnections();
+                    storage.DeleteFile("ftp_srv.xml");
+                }
             }
         }
 
-        private static void LoadLegacyConnections(IsolatedStorageFile storage)
+        private static bool LoadLegacyConnections(IsolatedStorageFile storage)
         {
             try
             {
@@ -94,7 +95,9 @@ namespace Connections
             }
             catch (Exception)
             {
+                return false;
             }
+            return true;
         }
 
         public static void SaveConnections()

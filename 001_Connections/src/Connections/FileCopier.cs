@@ -131,12 +131,12 @@ namespace Connections {
             {
                 try
                 {
-                    // Same provider on both sides with a connection is treated as a rename; only
-                    // the second path segment is passed as the new name.
-                    if (this.destination.IsConnected && this.source == this.destination)
+                    // Within OneDrive the server copies the item into the target folder, the first
+                    // path segment; other providers download and upload below.
+                    if (this.destination.IsConnected && this.source == this.destination && this.source is OneDriveService)
                     {
                         string[] pathParts = targetPath.Split(Path.DirectorySeparatorChar);
-                        await this.destination.RenameAsync(sourcePath, pathParts[1]);
+                        await this.destination.RenameAsync(sourcePath, pathParts[0]);
                         return;
                     }
 

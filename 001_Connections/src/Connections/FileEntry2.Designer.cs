@@ -58,7 +58,7 @@ namespace Connections {
                 if (this.FileSize < EmbeddedDataReader.ReadInt32(136))
                     return string.Format("{0} B", this.FileSize);
                 object[] args = new object[EmbeddedDataReader.ReadInt32(140)];
-                args[EmbeddedDataReader.ReadInt32(144)] = this.FileSize / EmbeddedDataReader.ReadInt32(148);
+                args[EmbeddedDataReader.ReadInt32(144)] = (double)this.FileSize / EmbeddedDataReader.ReadInt32(148);
                 args[EmbeddedDataReader.ReadInt32(152)] = EmbeddedDataReader.ReadInt32(156);
                 return string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0:0.0} M", args);
             }

@@ -455,11 +455,13 @@ namespace Connections
             catch (Exception ex)
             {
                 view.SetTitle(ex.Message);
+                view.HideLoading();
+                return;
             }
 
             view.HideLoading();
 
-            // A cancelled download is not launched. A failed one still reaches the lookup below.
+            // A cancelled download is not launched.
             if (fileCopier.IsCancelled)
                 return;
 

@@ -195,6 +195,9 @@ namespace Connections
 						bool saved = await TransfertManager.Copy(new UploadTransfert { DestinationFile = this.FullPath + this.ProviderList.SelectedItem + ".jpg"}, this.pictureImage.Source as WriteableBitmap);
 						this.Refresh();
 						ShareWindow.IsOpen = false;
+						// A failed upload goes to the error message below.
+						if (!saved)
+							throw new IOException();
 					}
 				}
 
@@ -340,7 +343,14 @@ namespace Connections
             m_ShareOption.IP = txtShareIP.Text;
             m_ShareOption.SetInternetState = chkSetInternetState.IsChecked;
 
-            await m_ShareOption.ApplyShareAsync();
+            try
+            {
+                await m_ShareOption.ApplyShareAsync();
+            }
+            catch (Exception ex)
+            {
+                this.SetTitle(ex.Message);
+            }
 			
             //Redisplay the application
 			this.ContentGrid.Visibility = System.Windows.Visibility.Collapsed;

@@ -133,10 +133,9 @@ namespace Connections {
 
                 if (!string.IsNullOrEmpty(idfolder))
                 {
-                    // The filter is matched against the upper-cased name with a case-sensitive
-                    // StartsWith, so it only matches when passed in upper case; an empty or null
-                    // filter keeps every item.
-                    if (!platformFile.FileName.ToUpper().StartsWith(idfolder))
+                    // Name and filter are both upper-cased, so the match ignores case; an empty
+                    // or null filter keeps every item.
+                    if (!platformFile.FileName.ToUpper().StartsWith(idfolder.ToUpper()))
                         continue;
                 }
 

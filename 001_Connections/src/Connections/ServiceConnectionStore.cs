@@ -61,15 +61,17 @@ namespace Connections
             }
             else if (storage.FileExists("smb_srv.xml"))
             {
-                // This order ensures smb_srv.xml is deleted only after sbm_con.xml exists. A
-                // swallowed read failure still saves an empty list and deletes the legacy file.
-                LoadLegacyConnections(storage);
-                SaveConnections();
-                storage.DeleteFile("smb_srv.xml");
+                // This order ensures smb_srv.xml is deleted only after sbm_con.xml exists. A legacy
+                // file that cannot be read is kept.
+                if (LoadLegacyConnections(storage))
+                {
+                    SaveConnections();
+                    storage.DeleteFile("smb_srv.xml");
+                }
             }
         }
 
-        private static void LoadLegacyConnections(IsolatedStorageFile storage)
+        private static bool LoadLegacyConnections(IsolatedStorageFile storage)
         {
             try
             {
@@ -93,7 +95,9 @@ namespace Connections
             }
             catch (Exception)
             {
+                return false;
             }
+            return true;
         }
 
         public static void SaveConnections()

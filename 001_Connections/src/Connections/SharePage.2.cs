@@ -78,14 +78,15 @@ namespace Connections
 
         private async void PickAndShare()
         {
-            // A failed download is swallowed, and pendingShareFiles then keeps whatever value it
-            // held before.
+            // A failed download is reported, and no files from an earlier share are left pending.
             try
             {
                 pendingShareFiles = await clipboardManager.GetStorageFilesAsync(SelectedProvider(), TitleText, OnPasteProgressChanged);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                pendingShareFiles = null;
+                SetTitle(ex.Message);
             }
             if (pendingShareFiles != null)
             {

@@ -35,9 +35,8 @@ namespace Connections
                 var ff = await App.ShareOperation.Data.GetStorageItemsAsync();
                 clipboardManager.ClipBoard = new TransferItem(ScanResult.Copy);
                 clipboardManager.ClipBoard.Files = new List<FileEntry2>();
-                // The foreach casts each shared item to StorageFile, so a shared folder in the
-                // list would throw here.
-                foreach (StorageFile item in ff)
+                // Only the shared files are taken; a shared folder in the list is skipped.
+                foreach (StorageFile item in ff.OfType<StorageFile>())
                 {
                     var prop = await item.GetBasicPropertiesAsync();
                     var ss = new StorageFileEntry();

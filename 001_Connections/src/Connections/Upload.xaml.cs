@@ -26,25 +26,25 @@ namespace Connections
             // Start button cannot be pressed again while this run is in progress.
             ProgressGrid.Visibility = Visibility.Visible;
             StartPanel.Visibility = Visibility.Collapsed;
-            await service.ConnectAsync();
-            await cacheService.ConnectAsync();
-
-            List<FileEntry2> files;
-            files = await service.ListItemsAsync("");
-            FileCopier copier = new FileCopier(files, service, cacheService);
-            // IsCut makes the copier remove each source file after copying, which is what the
-            // second listing below relies on.
-            copier.IsCut = true;
-            copier.StatusLabel = StatusLabel;
-            Progress<DownloadProgress> progress = new Progress<DownloadProgress>();
-            progress.ProgressChanged += OnProgressChanged;
-
-            // Idle detection is disabled so the screen stays on for the whole transfer; both the
-            // success and the error path turn it back on.
-            PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Disabled;
-
             try
             {
+                await service.ConnectAsync();
+                await cacheService.ConnectAsync();
+
+                List<FileEntry2> files;
+                files = await service.ListItemsAsync("");
+                FileCopier copier = new FileCopier(files, service, cacheService);
+                // IsCut makes the copier remove each source file after copying, which is what the
+                // second listing below relies on.
+                copier.IsCut = true;
+                copier.StatusLabel = StatusLabel;
+                Progress<DownloadProgress> progress = new Progress<DownloadProgress>();
+                progress.ProgressChanged += OnProgressChanged;
+
+                // Idle detection is disabled so the screen stays on for the whole transfer; both
+                // the success and the error path turn it back on.
+                PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Disabled;
+
                 await copier.DoWork(progress);
                 files = await service.ListItemsAsync("");
                 // The local folder is deleted only when the listing after the copy comes back
@@ -63,9 +63,10 @@ namespace Connections
             }
             catch (Exception ex)
             {
-                // The start panel stays hidden after an error, so the message is the only way the
-                // user learns what happened.
+                // The start panel is shown again, so the user can select Start again.
                 MessageBoxResult result = MessageBox.Show("Upload error, select Start again: " + ex.Message);
+                ProgressGrid.Visibility = Visibility.Collapsed;
+                StartPanel.Visibility = Visibility.Visible;
                 PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Enabled;
             }
         }

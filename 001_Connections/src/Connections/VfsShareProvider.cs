@@ -252,8 +252,7 @@ namespace Connections
                     if (!String.IsNullOrEmpty(rootFolder))
                     {
                         // This folder filter is case-sensitive, while the file filter below
-                        // upper-cases the stored name before comparing, so it only matches when
-                        // rootFolder is already upper case.
+                        // upper-cases both the stored name and the filter.
                         dirs = dirs.Where(p => p.Name.StartsWith(rootFolder));
                     }
 
@@ -272,7 +271,7 @@ namespace Connections
 
                     if (!String.IsNullOrEmpty(rootFolder))
                     {
-                        dbFiles = dbFiles.Where(p => p.Name.ToUpper().StartsWith(rootFolder));
+                        dbFiles = dbFiles.Where(p => p.Name.ToUpper().StartsWith(rootFolder.ToUpper()));
                     }
 
                     files = dbFiles.ToList();
@@ -610,10 +609,10 @@ namespace Connections
                     else
                     {
                         var source = GetDirectory(sourceFolder);
-                        // The whole destination path is resolved as the new parent, so the source
-                        // ends up as a child of that existing folder rather than taking the
-                        // destination's last segment as its name.
-                        var dest = GetDirectory(destFolder);
+                        // The destination's parent becomes the new parent, and its last segment
+                        // the folder's name.
+                        var dest = GetDirectory(parentDestPath);
+                        source.Name = Path.GetFileName(destFolder);
                         if (dest != null)
                         {
                             source.ParentId = dest.Id;

@@ -81,7 +81,7 @@ namespace ShareFolder.UI.Providers
                 // A file that cannot be resolved or launched is reported as not existing, whatever
                 // the actual exception.
                 Windows.Storage.StorageFile documentsFile = await (this.currentProvider as VfsShareProvider).GetStorageFileAsync(fileName);
-                Windows.System.Launcher.LaunchFileAsync(documentsFile);
+                await Windows.System.Launcher.LaunchFileAsync(documentsFile);
             }
             catch (Exception ex)
             {

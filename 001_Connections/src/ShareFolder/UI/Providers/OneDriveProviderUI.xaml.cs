@@ -48,7 +48,7 @@ namespace ShareFolder.UI.Providers
             // Sorting finishes before thumbnails are loaded, so after a sort the items now at the
             // top may have none. Twice the on-screen count covers the visible page plus the next
             // one.
-            LoadItemThumbnailAsync(Files.Take(2 * screenShowItemCount));
+            LoadItemThumbnailAsync(Files.Take(2 * screenShowItemCount).ToList());
         }
 
         /// <summary>
@@ -57,8 +57,8 @@ namespace ShareFolder.UI.Providers
         /// <returns></returns>
         public override async Task RefreshAsync()
         {
-            // Working is always paired with Ready below, even when there is no provider and
-            // nothing is loaded.
+            // Working is paired with Ready below, even when there is no provider and nothing is
+            // loaded; when the listing throws, the caller raises Ready.
             RaiseWorking(new EventArgs());
 
             if (currentProvider != null)
@@ -113,16 +113,24 @@ namespace ShareFolder.UI.Providers
                 // previous session.
                 currentProvider = new OneDriveService(e.Session);
 
-              await  currentProvider.ConnectAsync();
-
-
-            await    RefreshAsync();
+                try
+                {
+                    await currentProvider.ConnectAsync();
+                    await RefreshAsync();
+                }
+                catch (Exception ex)
+                {
+                    // As for a folder that fails to open: the message, then Ready.
+                    MessageBox.Show(ex.Message);
+                    RaiseReady(new ClipboardClearEventArgs());
+                }
             }
             else   //user was not authenticated
             {
                 // When signed out, the list is emptied and operations are disabled, so no stale
                 // items can be acted on.
                 this.Files.Clear();
+                currentProvider = null;
                 CanOperate = false;
                 RaiseReady(new ClipboardClearEventArgs());
             }

@@ -314,8 +314,9 @@ namespace ShareFolder.UI.Providers
          {
             var filePath = parameter.ToString();
 
-            // A temporary store with no folder is made only to resolve the full path, and it is
-            // cleared again after the launch.
+            // A temporary store with no folder is made only to resolve the full path, and the
+            // open location's store, if any, is put back after the launch.
+            IStorageProvider openProvider = currentProvider;
             if (currentProvider == null)
                currentProvider = new LocalFileStore();
 
@@ -323,7 +324,7 @@ namespace ShareFolder.UI.Providers
 
             Windows.System.Launcher.LaunchFileAsync(file);
 
-            currentProvider = null;
+            currentProvider = openProvider;
          }
       }
 
