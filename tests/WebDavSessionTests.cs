@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -107,6 +108,17 @@ namespace ShareFolder.Tests
         }
 
         [Fact]
+        public async Task Upload_WithoutAProgressReporter_StoresTheFile()
+        {
+            var session = NewSession();
+            var folder = await NewFolder(session);
+
+            await session.UploadAsync(folder + "/p.bin", new MemoryStream(new byte[20000]), 20000, null, CancellationToken.None);
+
+            Assert.Equal(20000, Assert.Single(await session.ListFolderAsync(folder)).Length);
+        }
+
+        [Fact]
         public async Task Delete_RemovesAFile_AndCreateFolder_AddsOne()
         {
             var session = NewSession();
@@ -135,6 +147,41 @@ namespace ShareFolder.Tests
 
             Assert.Equal(new[] { "dir2", "two words.txt" }, (await session.ListFolderAsync(folder)).Select(i => i.Name).OrderBy(n => n, StringComparer.Ordinal));
             Assert.Equal(2, Assert.Single(await session.ListFolderAsync(folder + "/dir2")).Length);
+        }
+
+        [Fact]
+        public async Task NamesWithHashQuestionMarkSpaceAndPercent_AddressTheirOwnResource()
+        {
+            var session = NewSession();
+            var folder = await NewFolder(session);
+            await session.CreateFolderAsync(folder + "/d #1?");
+            await Upload(session, folder + "/d #1?/a #2?b %41.txt", new byte[] { 1, 2, 3 });
+
+            await session.MoveAsync(folder + "/d #1?", folder + "/e #1?");
+            await session.CopyAsync(folder + "/e #1?/a #2?b %41.txt", folder + "/e #1?/c #3?.txt");
+
+            var items = await session.ListFolderAsync(folder + "/e #1?");
+            Assert.Equal(new[] { "a #2?b %41.txt", "c #3?.txt" }, items.Select(i => i.Name).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.All(items, i => Assert.Equal(3, i.Length));
+        }
+
+        [Fact]
+        public async Task ListFolder_ReadsTheDates_UnderANonGregorianCulture()
+        {
+            var session = NewSession();
+            var folder = await NewFolder(session);
+            await Upload(session, folder + "/f.txt", new byte[] { 1 });
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                var file = Assert.Single(await session.ListFolderAsync(folder));
+                Assert.True(Math.Abs((DateTime.Now - file.LastModifiedTime).TotalHours) < 1);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -63,9 +63,10 @@ namespace WebDavClient
                 request.Credentials = new NetworkCredential(this.userName, this.password);
                 request.Method = method;
                 request.AllowReadStreamBuffering = allowBuffering;
-                // Depth 1 is sent by default on every request. Entries in the headers argument are
-                // applied afterwards and override it (MOVE and COPY take only infinity).
-                request.Headers["Depth"] = "1";
+                // Depth infinity is sent by default on every request: DELETE and MOVE of a folder
+                // require it and COPY needs it to copy the contents. Entries in the headers argument
+                // are applied afterwards and override it (ListFolderAsync's PROPFIND asks for 1).
+                request.Headers["Depth"] = "infinity";
                 if (headers != null)
                 {
                     foreach (KeyValuePair<string, string> header in headers)
@@ -101,7 +102,7 @@ namespace WebDavClient
                         {
                             uploadStream.Write(buffer, 0, bytesRead);
                             totalSent += bytesRead;
-                            this.progress.Report(new TransferProgress
+                            this.progress?.Report(new TransferProgress
                             {
                                 ProgressPercentage = (int)(totalSent * 100L / request.ContentLength)
                             });
@@ -132,6 +133,7 @@ namespace WebDavClient
                 }
                 var statusCode = (int)errorResponse.StatusCode;
                 var statusDescription = errorResponse.StatusDescription;
+                errorResponse.Close();
                 if (string.IsNullOrEmpty(statusDescription))
                 {
                     statusDescription = "An unexpected status code was returned. Status code : " + statusCode;
@@ -151,7 +153,7 @@ namespace WebDavClient
                 url = url.Replace(@"\", @"/");
                 url = url.TrimEnd(new[] { '/' });
                 url = url.TrimStart(new[] { '/' });
-                url = Uri.EscapeUriString(url);
+                url = Uri.EscapeUriString(url).Replace("#", "%23").Replace("?", "%3F");
             }
             return url;
         }
@@ -261,10 +263,11 @@ namespace WebDavClient
                                     {
                                         if (!string.IsNullOrEmpty(multistatusResponsePropstat.prop.getlastmodified.Value))
                                         {
-                                            // Parsing uses the current culture and throws on dates
-                                            // it cannot read. The outer catch turns that into the
-                                            // generic failure for the whole listing.
-                                            entry.LastModifiedTime = DateTime.Parse(multistatusResponsePropstat.prop.getlastmodified.Value);
+                                            // Parsing uses the invariant culture, as the dates are
+                                            // RFC 1123 English, and throws on dates it cannot read.
+                                            // The outer catch turns that into the generic failure
+                                            // for the whole listing.
+                                            entry.LastModifiedTime = DateTime.Parse(multistatusResponsePropstat.prop.getlastmodified.Value, System.Globalization.CultureInfo.InvariantCulture);
                                         }
                                     }
                                 }
@@ -317,7 +320,7 @@ namespace WebDavClient
                 this.progress = progress;
                 this.cancellationToken = cancelToken;
                 this.uploadLength = length;
-                await this.SendRequestAsync(null, "PUT", url, null, true, source);
+                (await this.SendRequestAsync(null, "PUT", url, null, true, source))?.Dispose();
             }
             catch (Exception ex)
             {
@@ -330,7 +333,7 @@ namespace WebDavClient
             try
             {
                 url = this.NormalizePath(url);
-                await this.SendRequestAsync(null, "DELETE", url, null, true, null);
+                (await this.SendRequestAsync(null, "DELETE", url, null, true, null))?.Dispose();
             }
             catch (Exception ex)
             {
@@ -343,7 +346,7 @@ namespace WebDavClient
             try
             {
                 url = this.NormalizePath(url);
-                await this.SendRequestAsync(null, "MKCOL", url, null, true, null);
+                (await this.SendRequestAsync(null, "MKCOL", url, null, true, null))?.Dispose();
             }
             catch (Exception ex)
             {
@@ -365,7 +368,7 @@ namespace WebDavClient
                 {
                     result += @"/";
                 }
-                result += Uri.EscapeUriString(segment);
+                result += Uri.EscapeUriString(segment).Replace("#", "%23").Replace("?", "%3F");
             }
             return result;
         }
@@ -391,7 +394,7 @@ namespace WebDavClient
                     {"Overwrite", "T"},
                     {"Depth", "infinity"}
                 };
-                await this.SendRequestAsync(null, "MOVE", url, headers, true, null);
+                (await this.SendRequestAsync(null, "MOVE", url, headers, true, null))?.Dispose();
             }
             catch (Exception ex)
             {
@@ -403,11 +406,11 @@ namespace WebDavClient
         {
             try
             {
-                // The source path gets slash trimming only, with no escaping, unlike MoveAsync
-                // which goes through NormalizePath.
+                // The source path is trimmed and escaped segment by segment, like the destination.
                 url = url.Replace(@"\", @"/");
                 url = url.TrimEnd(new[] { '/' });
                 url = url.TrimStart(new[] { '/' });
+                url = this.EscapePathSegments(url);
                 destination = destination.Replace(@"\", @"/");
                 destination = destination.TrimEnd(new[] { '/' });
                 destination = destination.TrimStart(new[] { '/' });
@@ -421,7 +424,7 @@ namespace WebDavClient
                     {"Overwrite", "T"},
                     {"Depth", "infinity"}
                 };
-                await this.SendRequestAsync(null, "COPY", url, headers, true, null);
+                (await this.SendRequestAsync(null, "COPY", url, headers, true, null))?.Dispose();
             }
             catch (Exception ex)
             {
