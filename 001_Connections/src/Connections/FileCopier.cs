@@ -430,7 +430,9 @@ namespace Connections {
                     // point it was chosen.
                     if (exists && copyFlag == false)
                     {
-                        await FileExists(currentName);
+                        // After No to all, every later existing file is skipped without asking.
+                        if (Overwrite != ErrorLevel.NoToAll)
+                            await FileExists(currentName);
                         switch (Overwrite)
                         {
                             case ErrorLevel.YesToAll:
@@ -440,9 +442,8 @@ namespace Connections {
                                 // Skips this file without counting it as copied.
                                 continue;
                             case ErrorLevel.NoToAll:
-                                // No to all ends this folder level with true, so the parent
-                                // carries on with its remaining entries.
-                                return true;
+                                // Skips this file; files not yet at the target are still copied.
+                                continue;
                         }
                     }
 

@@ -77,12 +77,18 @@ namespace Connections
             long rangeEnd = 0;
 
             // The file stream is opened once and shared by every request, so opening it is done
-            // under the semaphore.
+            // under the semaphore, which is released even when the open fails.
             await semaphore.WaitAsync().ConfigureAwait(false);
             available += 1;
-            if (stream == null)
-                stream = await output.OpenReadAsync(output.GetAccountName() + ResourceStrings.GetString(1709) + file.FileName, TransferMode.Download, null);
-            semaphore.Release();
+            try
+            {
+                if (stream == null)
+                    stream = await output.OpenReadAsync(output.GetAccountName() + ResourceStrings.GetString(1709) + file.FileName, TransferMode.Download, null);
+            }
+            finally
+            {
+                semaphore.Release();
+            }
 
             // 处理带范围的请求.
             int startIndex = 0;

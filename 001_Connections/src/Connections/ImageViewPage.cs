@@ -91,12 +91,13 @@ namespace Connections
                 {
                     using (MediaLibrary library = new MediaLibrary())
                     {
-                        Stream stream = await this.GetImageStreamAsync();
+                        using (Stream stream = await this.GetImageStreamAsync())
+                        {
+                            //Save photo
+                            stream.Seek(0, System.IO.SeekOrigin.Begin);
 
-                        //Save photo
-                        stream.Seek(0, System.IO.SeekOrigin.Begin);
-
-                        library.SavePicture(images[currentIndex].FileName, stream);
+                            library.SavePicture(images[currentIndex].FileName, stream);
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -173,15 +174,16 @@ namespace Connections
 
                 this.BusyIndicator.IsRunning = true;
 
-                Stream streamImageExternal = await GetImageStreamAsync();
+                using (Stream streamImageExternal = await GetImageStreamAsync())
+                {
+                    //Show
+                    BitmapImage image = this.bitmap;
 
-                //Show
-                BitmapImage image = this.bitmap;
-
-                // SetSource reads the stream synchronously, so the stream is disposed only after
-                // decoding; disposing earlier would leave the bitmap without data.
-                image.SetSource(streamImageExternal);
-                streamImageExternal.Dispose();
+                    // SetSource reads the stream synchronously, so the stream is disposed only
+                    // after decoding, or when decoding fails; disposing earlier would leave the
+                    // bitmap without data.
+                    image.SetSource(streamImageExternal);
+                }
 
                 // Set the image as the Source for the PanAndZoomImage control.                   
                 this.ZoomImage.Source = this.bitmap;

@@ -97,10 +97,10 @@ namespace Connections
 
                 IReadOnlyList<IStorageItem> fileList = await Ordner.GetItemsAsync();
 
-                // Only the item name is upper-cased, so callers must pass Contains already in
-                // upper case for a prefix to match. An empty or null filter keeps every item.
+                // Name and filter are both upper-cased, so the prefix match ignores case. An empty
+                // or null filter keeps every item.
                 var filteredItems = from item in fileList
-                                    where string.IsNullOrEmpty(Contains) ? true : item.Name.ToUpper().StartsWith(Contains)
+                                    where string.IsNullOrEmpty(Contains) ? true : item.Name.ToUpper().StartsWith(Contains.ToUpper())
                                     select item;
 
                 List<IStorageItem> fileResults = filteredItems.ToList<IStorageItem>();
@@ -147,7 +147,7 @@ namespace Connections
                     if (getDetails)
                     {
                         var bp = await curItem.GetBasicPropertiesAsync();
-                        item.FileSize = (int)bp.Size;
+                        item.FileSize = (long)bp.Size;
                         item.CreationTime = bp.ItemDate.LocalDateTime;
                         item.LastWriteTime = item.CreationTime;
                     }
@@ -181,7 +181,7 @@ namespace Connections
                 if (includeDetails)
                 {
                     var bp = await curItem.GetBasicPropertiesAsync();
-                    item.FileSize = (int)bp.Size;
+                    item.FileSize = (long)bp.Size;
                     item.CreationTime = bp.ItemDate.LocalDateTime;
                     item.LastWriteTime = item.CreationTime;
                 }
@@ -295,11 +295,12 @@ namespace Connections
                         catch (Exception e)
                         {
                             // Only this HResult becomes the "Datei schon vorhanden" exception. Any
-                            // other failure leaves file null when the stream is opened below.
+                            // other failure is thrown as it is.
                             if (e.HResult == -2147024816)
                             {
                                 throw new Exception("Datei schon vorhanden");
                             }
+                            throw;
 
                         }
                         // Write opens with ReadWrite access, just like the ReadWrite mode.
@@ -366,9 +367,9 @@ namespace Connections
         /// </summary>
         public async Task CopyAsync(String oldName, string newName)
         {
-            // The appended character is not the split character, so it stays inside the last
-            // segment, and GetFolderFromPath drops that segment.
-            StorageFolder Folder = await GetFolderFromPath(oldName + System.IO.Path.DirectorySeparatorChar);
+            // The appended split character adds an empty last segment, which GetFolderFromPath
+            // drops, so the named folder itself is resolved.
+            StorageFolder Folder = await GetFolderFromPath(oldName + "/");
 
             // Only the last part of newName is used, so this renames in place and never moves the
             // folder.

@@ -201,12 +201,12 @@ namespace Connections
                     catch (Exception e)
                     {
                         // Only this HResult is turned into a new exception. Any other failure is
-                        // swallowed, leaving file null, so the OpenAsync call below then throws a
-                        // NullReferenceException.
+                        // thrown as it is.
                         if (e.HResult == -2147009286)
                         {
                             throw new Exception("Invalid File Name, Chars are missing");
                         }
+                        throw;
                     }
                     accessMode = FileAccessMode.ReadWrite;
                     break;
@@ -232,8 +232,8 @@ namespace Connections
                 throw new Exception("Path longth exceeds maximum allowed characters");
             }
             StorageFolder root = await GetFolder(directoryName);
-            // ReplaceExisting replaces any folder already at this name.
-            await root.CreateFolderAsync(Path.GetFileName(directoryName), CreationCollisionOption.ReplaceExisting);
+            // OpenIfExists keeps a folder already at this name, with what it holds.
+            await root.CreateFolderAsync(Path.GetFileName(directoryName), CreationCollisionOption.OpenIfExists);
         }
 
         public async Task DeleteAsync(string path)

@@ -57,8 +57,7 @@ namespace Connections
 				return;
 			}
 			await this.provider.ConnectAsync(this.host, this.userName, this.password);
-			// Only the volume fetch is guarded. A failure here leaves volumes as it was, while a
-			// failed sign-in still throws.
+			// A failed volume fetch throws, like a failed sign-in.
 			try
 			{
 				this.volumes = await this.provider.GetVolumesAsync();
@@ -74,6 +73,7 @@ namespace Connections
 			}
 			catch (Exception)
 			{
+				throw;
 			}
 		}
 		/// <summary>

@@ -44,13 +44,14 @@ namespace Connections {
         }
 
         private void Smb_ServerFound(System.Object sender, ServerFoundEventArgs e) {
-            // Contains runs off the UI thread before the add is queued, so two quick reports of
-            // one name can both pass and be added twice.
+            // Contains is checked again on the UI thread, so two quick reports of one name are
+            // added once.
             if (!App.ViewModel.ServerList.Contains(e.ServerName)) {
                 Microsoft.Phone.Controls.PhoneApplicationPage page = this;
                 // ServerFound may be raised off the UI thread; the bound collection is only
                 // changed through the dispatcher.
                 page.Dispatcher.BeginInvoke(() => {
+                        if (App.ViewModel.ServerList.Contains(e.ServerName)) return;
                         App.ViewModel.ServerList.Add(e.ServerName);
                         CollectionExtensions.Sort(App.ViewModel.ServerList, server => server);
                     });

@@ -523,10 +523,16 @@ namespace Connections
         public async Task RefreshItemAsync(string path)
         {
             var entity = GetDirectory(path);
+            // Subfolders, each stored in its own Id folder, are removed first, then the rows of
+            // the files held here.
+            foreach (var child in _provider.Directorys.Where(p => p.ParentId == entity.Id).ToList())
+                await RefreshItemAsync(path + ResourceStrings.GetString(1709) + child.Name);
+            foreach (var child in _provider.Files.Where(p => p.DirectoryId == entity.Id).ToList())
+                _provider.Files.DeleteOnSubmit(child);
             StorageFolder currentFolder = _localFolder;
-            // The folder is deleted before the row, so if the storage delete fails the row
-            // remains. Only this directory's row is removed here; the cache is cleared because
-            // cached paths below it would otherwise still resolve.
+            // The folder is deleted before the rows, so if the storage delete fails the rows
+            // remain. The cache is cleared because cached paths below it would otherwise still
+            // resolve.
             StorageFolder folder = await currentFolder.GetFolderAsync(entity.Id.ToString());
 
             await folder.DeleteAsync();
@@ -561,8 +567,8 @@ namespace Connections
             // name.
             if (parentSourcePath.ToUpper().Equals(parentDestPath.ToUpper()))
             {
+                await file.MoveAsync(currentFolder, Path.GetFileName(destFile));
                 entity.Name = Path.GetFileName(destFile);
-                await file.MoveAsync(currentFolder, entity.Name);
                 _provider.SubmitChanges();
             }
             else
@@ -571,18 +577,16 @@ namespace Connections
                 StorageFolder destFolder = null;
                 if (destDirectory != null)
                 {
-                    entity.DirectoryId = destDirectory.Id;
-                    // The record is changed before the physical move, and SubmitChanges only runs
-                    // after the move succeeds, so a failed move leaves the database unchanged on
-                    // disk.
-                    destFolder = await _localFolder.GetFolderAsync(entity.DirectoryId.ToString());
+                    // The record is changed only after the physical move succeeds, so a failed
+                    // move leaves no pending change for a later submit.
+                    destFolder = await _localFolder.GetFolderAsync(destDirectory.Id.ToString());
                 }
                 else
                 {
-                    entity.DirectoryId = null;
                     destFolder = _localFolder;
                 }
                 await file.MoveAsync(destFolder);
+                entity.DirectoryId = destDirectory?.Id;
                 _provider.SubmitChanges();
             }
         }

@@ -118,7 +118,7 @@ namespace ShareFolder.UI.Providers
             if (backItem != null)
             {
                 //BackItem
-                if (fileList.Count > 1 && fileList[0].FileName == ResourceStrings.GetString(2067))
+                if (fileList.Count > 0 && fileList[0].FileName == ResourceStrings.GetString(2067))
                 {
                     backItem.DataContext = fileList[0];
                     backItem.Visibility = Visibility.Visible;
