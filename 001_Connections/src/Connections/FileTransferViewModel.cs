@@ -602,6 +602,13 @@ namespace Connections
                 {
                     view.SetTitle(ex.Message);
                 }
+                finally
+                {
+                    // Both streams are closed whether or not the picture was saved.
+                    imageStream.Dispose();
+                    if (sourceStream != null)
+                        sourceStream.Dispose();
+                }
             }
 
             view.HideLoading();

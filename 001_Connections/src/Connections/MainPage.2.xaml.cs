@@ -226,11 +226,11 @@ namespace Connections
 		{
 			//Show pending message
 			this.BusyIndicator.IsRunning = true;
-			// This shows the busy indicator while leaving the page enabled and the app bar
-			// visible.
-			this.IsEnabled = true;
+			// The page is disabled and the app bar hidden until SetStatus, so no other operation
+			// starts meanwhile.
+			this.IsEnabled = false;
 			if (ApplicationBar != null)
-				ApplicationBar.IsVisible = true;
+				ApplicationBar.IsVisible = false;
 		}
 		public void SetStatus(string message)
 		{

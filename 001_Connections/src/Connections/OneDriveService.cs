@@ -62,8 +62,9 @@ namespace Connections {
         public Task ConnectAsync()
         {
             client = new LiveConnectClient(session);
-            // The handler is attached on every call, so calling this twice reports each progress
-            // event twice.
+            // The handler is detached first, so calling this twice still reports each progress
+            // event once.
+            this.progress.ProgressChanged -= progress_ProgressChanged;
             this.progress.ProgressChanged += progress_ProgressChanged;
 
             return Task.FromResult(true);

@@ -181,10 +181,12 @@ namespace ShareFolder.UI.Providers
                     {
                         // The thumbnail is requested by appending WebDavThumbSuffix to the item
                         // id, not by downloading the file itself.
-                        Stream ImgThumb = await (Provider as OneDriveService).DownloadAsync(c.Id + OneDriveService.WebDavThumbSuffix.ToString(), null, CancellationToken.None, false);
-                        var bitmapImage = new BitmapImage();
-                        bitmapImage.SetSource(ImgThumb);
-                        c.Thumbnail = bitmapImage;
+                        using (Stream ImgThumb = await (Provider as OneDriveService).DownloadAsync(c.Id + OneDriveService.WebDavThumbSuffix.ToString(), null, CancellationToken.None, false))
+                        {
+                            var bitmapImage = new BitmapImage();
+                            bitmapImage.SetSource(ImgThumb);
+                            c.Thumbnail = bitmapImage;
+                        }
 
                     }
                     catch (Exception e)

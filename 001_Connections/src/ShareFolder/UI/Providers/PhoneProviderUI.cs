@@ -437,7 +437,7 @@ namespace ShareFolder.UI.Providers
          // before a new one is created.
          var location = new Uri("/MainPage.xaml?" + ProviderName +
             @"Shortcut&FileName="
-            + fileName,
+            + Uri.EscapeDataString(fileName),
                UriKind.Relative);
 
          var tileData = new RadFlipTileData
