@@ -143,7 +143,7 @@ namespace ShareFolder.Tests
         }
 
         [Fact]
-        public void SmbConnectionEditor_SavesANewConnection_RefusesAnEmptyNameOrHost_AndListsTheServersShares()
+        public void SmbConnectionEditor_SavesANewConnection_RefusesAnEmptyNameOrHost_ListsTheServersShares_AndDropsACancelledEdit()
         {
             ServiceConnectionStore.LoadConnections();
             var page = NewConnection();
@@ -174,6 +174,14 @@ namespace ShareFolder.Tests
             var saved = Assert.Single(ServiceConnectionStore.Connections);
             Assert.Equal(("office", Environment.GetEnvironmentVariable("SMB_HOST"), Environment.GetEnvironmentVariable("SMB_USER"), Environment.GetEnvironmentVariable("SMB_PASSWORD"), Environment.GetEnvironmentVariable("SMB_SHARE")),
                 (saved.Name, saved.Host, saved.User, saved.Password, saved.Service));
+
+            App.ViewModel.SelectedConnection = saved;
+            page = Open<ConnectionPage>("/ConnectionLogin.xaml");
+            page.ConnectionNameTextBox.Text = "renamed";
+            Tap(page, 1);
+            ServiceConnectionStore.SaveConnections();
+            ServiceConnectionStore.LoadConnections();
+            Assert.Equal("office", Assert.Single(ServiceConnectionStore.Connections).Name);
         }
 
         [Fact]

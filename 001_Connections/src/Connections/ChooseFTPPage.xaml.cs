@@ -92,6 +92,7 @@ namespace Connections
         }
 
         private bool _Add;
+        private ConnectionSettings _Saved;
 
         private void mnuSave_Click(object sender, EventArgs e)
         {
@@ -121,6 +122,10 @@ namespace Connections
                 // A new id is given only here, so editing keeps the old id.
                 App.ViewModel.SelectedFtpConnection.ConnectionGuid = Guid.NewGuid().ToString();
             }
+            else if (!_Add && _Saved == null)
+            {
+                _Saved = App.ViewModel.SelectedFtpConnection.Copy();
+            }
           
             this.DataContext = App.ViewModel.SelectedFtpConnection;
          BuildLocalizedApplicationBar();
@@ -141,6 +146,9 @@ namespace Connections
 
         private void mnuDelete_Click(object sender, EventArgs e)
         {
+            // The edited connection is replaced by its values from before the edit.
+            if (_Saved != null)
+                ConnectionStore.Connections[ConnectionStore.Connections.IndexOf(App.ViewModel.SelectedFtpConnection)] = (ConnectionSettings2)_Saved;
             NavigationService.GoBack();
         }
 

@@ -116,6 +116,7 @@ namespace Connections
             );
         }
         private bool _Add;
+        private ConnectionSettings _Saved;
 
         void PhoneApplicationPage_Loaded(object sender, RoutedEventArgs e)
         {
@@ -127,6 +128,10 @@ namespace Connections
                 App.ViewModel.SelectedWebDavConnection = new SslConnectionSettings();
                 App.ViewModel.SelectedWebDavConnection.Port = 80; // default port; may be changed from the GUI
                 App.ViewModel.SelectedWebDavConnection.ConnectionGuid = Guid.NewGuid().ToString();
+            }
+            else if (!_Add && _Saved == null)
+            {
+                _Saved = App.ViewModel.SelectedWebDavConnection.Copy();
             }
             this.DataContext = App.ViewModel.SelectedWebDavConnection;
 
@@ -146,6 +151,9 @@ namespace Connections
 
         private void mnuDelete_Click(object sender, EventArgs e)
         {
+            // The edited connection is replaced by its values from before the edit.
+            if (_Saved != null)
+                ConnectionRegistry.Connections[ConnectionRegistry.Connections.IndexOf(App.ViewModel.SelectedWebDavConnection)] = (SslConnectionSettings)_Saved;
             NavigationService.GoBack();
         }
 

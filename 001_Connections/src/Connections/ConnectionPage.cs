@@ -18,6 +18,7 @@ namespace Connections
         private RemoteProvider remoteProvider;
         
         private bool bIsNewConnection;
+        private ConnectionSettings savedConnection;
         
         /// <summary>
         /// RootGrid control.
@@ -130,8 +131,8 @@ namespace Connections
                 this.ApplicationBar = new ApplicationBar();
             ShareFolder.UI.AppBarUtil.AddIconButton(this.ApplicationBar, AppBarIconPath.save, AppResources.btnSave, mnuSave_Click);
 
-            // The Cancel button is wired to mnuDelete_Click. That handler only navigates back and
-            // deletes nothing, so unsaved edits are not stored.
+            // The Cancel button is wired to mnuDelete_Click. That handler puts the connection's
+            // earlier values back and navigates back, so unsaved edits are not stored.
             ShareFolder.UI.AppBarUtil.AddIconButton(this.ApplicationBar, AppBarIconPath.close, AppResources.btnCancel, mnuDelete_Click);
         }
         
@@ -196,6 +197,10 @@ namespace Connections
                 App.ViewModel.SelectedConnection = new ConnectionSettings();
                 App.ViewModel.SelectedConnection.ConnectionGuid = Guid.NewGuid().ToString();
             }
+            else if (!bIsNewConnection && savedConnection == null)
+            {
+                savedConnection = App.ViewModel.SelectedConnection.Copy();
+            }
             // This runs on every Loaded event. The app bar is rebuilt each time, and an existing
             // bar is cleared first so that its buttons are not added twice.
             this.DataContext = App.ViewModel.SelectedConnection;
@@ -246,6 +251,8 @@ namespace Connections
         
         private void mnuDelete_Click(object sender, EventArgs e)
         {
+            if (savedConnection != null)
+                ServiceConnectionStore.Connections[ServiceConnectionStore.Connections.IndexOf(App.ViewModel.SelectedConnection)] = savedConnection;
             NavigationService.GoBack();
         }
         

@@ -54,6 +54,15 @@ namespace Connections
 
 		public event PropertyChangedEventHandler PropertyChanged;
 
+		/// <summary>
+		/// A copy with the same values, which an editor puts back in the list when its edit is
+		/// cancelled.
+		/// </summary>
+		public ConnectionSettings Copy()
+		{
+			return (ConnectionSettings)MemberwiseClone();
+		}
+
 		protected void FirePropertyChanged(string propertyName)
 		{
 			PropertyChangedEventHandler handler = this.PropertyChanged;
