@@ -146,9 +146,9 @@ namespace Connections
 
         private void mnuDelete_Click(object sender, EventArgs e)
         {
-            // The edited connection is replaced by its values from before the edit.
+            // The edited connection gets back its values from before the edit.
             if (_Saved != null)
-                ConnectionStore.Connections[ConnectionStore.Connections.IndexOf(App.ViewModel.SelectedFtpConnection)] = (ConnectionSettings2)_Saved;
+                App.ViewModel.SelectedFtpConnection.Restore(_Saved);
             NavigationService.GoBack();
         }
 

@@ -151,9 +151,9 @@ namespace Connections
 
         private void mnuDelete_Click(object sender, EventArgs e)
         {
-            // The edited connection is replaced by its values from before the edit.
+            // The edited connection gets back its values from before the edit.
             if (_Saved != null)
-                ConnectionRegistry.Connections[ConnectionRegistry.Connections.IndexOf(App.ViewModel.SelectedWebDavConnection)] = (SslConnectionSettings)_Saved;
+                App.ViewModel.SelectedWebDavConnection.Restore(_Saved);
             NavigationService.GoBack();
         }
 

@@ -252,7 +252,7 @@ namespace Connections
         private void mnuDelete_Click(object sender, EventArgs e)
         {
             if (savedConnection != null)
-                ServiceConnectionStore.Connections[ServiceConnectionStore.Connections.IndexOf(App.ViewModel.SelectedConnection)] = savedConnection;
+                App.ViewModel.SelectedConnection.Restore(savedConnection);
             NavigationService.GoBack();
         }
         

@@ -22,7 +22,8 @@ namespace Connections
 
         /// <summary>
         /// A .conf file takes precedence, and the legacy .xml file is read only when no .conf
-        /// exists. After migration only the .conf remains, so the legacy path runs at most once.
+        /// exists. After a migration only the .conf remains, so the legacy path runs until one
+        /// succeeds.
         /// </summary>
         public static void Initialize()
         {

@@ -55,12 +55,19 @@ namespace Connections
 		public event PropertyChangedEventHandler PropertyChanged;
 
 		/// <summary>
-		/// A copy with the same values, which an editor puts back in the list when its edit is
+		/// A copy with the same values, which an editor puts back with Restore when its edit is
 		/// cancelled.
 		/// </summary>
 		public ConnectionSettings Copy()
 		{
 			return (ConnectionSettings)MemberwiseClone();
+		}
+
+		public void Restore(ConnectionSettings saved)
+		{
+			foreach (var property in GetType().GetProperties())
+				if (property.CanWrite)
+					property.SetValue(this, property.GetValue(saved, null), null);
 		}
 
 		protected void FirePropertyChanged(string propertyName)

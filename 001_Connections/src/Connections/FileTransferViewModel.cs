@@ -557,7 +557,10 @@ namespace Connections
                 // Cancellation is checked before each picture. Once it is set, the remaining items
                 // are skipped.
                 if (cancellationTokenSource.IsCancellationRequested)
+                {
+                    imageStream.Dispose();
                     break;
+                }
 
                 // This runs on the UI thread. The lambda reads fileName and totalCopied when it
                 // actually runs, not when it is queued.

@@ -226,11 +226,11 @@ namespace Connections
 		{
 			//Show pending message
 			this.BusyIndicator.IsRunning = true;
-			// The page is disabled and the app bar hidden until SetStatus, so no other operation
-			// starts meanwhile.
-			this.IsEnabled = false;
+			// This shows the busy indicator while leaving the page enabled and the app bar
+			// visible.
+			this.IsEnabled = true;
 			if (ApplicationBar != null)
-				ApplicationBar.IsVisible = false;
+				ApplicationBar.IsVisible = true;
 		}
 		public void SetStatus(string message)
 		{

@@ -199,8 +199,15 @@ namespace Connections
 			{
 				this.currentVolume = this.SplitVolume(ref folderName);
 				ushort folderCode = await this.provider.OpenVolumeAsync(this.currentVolume);
-				await this.provider.CreateFolderAsync(folderCode, folderName);
-				await this.provider.CloseVolumeAsync(folderCode);
+				try
+				{
+					await this.provider.CreateFolderAsync(folderCode, folderName);
+				}
+				finally
+				{
+					// The volume is closed even when the folder could not be created.
+					await this.provider.CloseVolumeAsync(folderCode);
+				}
 			}
 			catch (Exception ex)
 			{

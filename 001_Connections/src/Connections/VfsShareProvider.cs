@@ -251,9 +251,8 @@ namespace Connections
 
                     if (!String.IsNullOrEmpty(rootFolder))
                     {
-                        // This folder filter is case-sensitive, while the file filter below
-                        // upper-cases both the stored name and the filter.
-                        dirs = dirs.Where(p => p.Name.StartsWith(rootFolder));
+                        // Folder and file filters upper-case both the stored name and the filter.
+                        dirs = dirs.Where(p => p.Name.ToUpper().StartsWith(rootFolder.ToUpper()));
                     }
 
                     // Folders are listed first, ordered by name, then files in query order.
@@ -523,12 +522,9 @@ namespace Connections
         public async Task RefreshItemAsync(string path)
         {
             var entity = GetDirectory(path);
-            // Subfolders, each stored in its own Id folder, are removed first, then the rows of
-            // the files held here.
+            // Subfolders, each stored in its own Id folder, are removed first.
             foreach (var child in _provider.Directorys.Where(p => p.ParentId == entity.Id).ToList())
                 await RefreshItemAsync(path + ResourceStrings.GetString(1709) + child.Name);
-            foreach (var child in _provider.Files.Where(p => p.DirectoryId == entity.Id).ToList())
-                _provider.Files.DeleteOnSubmit(child);
             StorageFolder currentFolder = _localFolder;
             // The folder is deleted before the rows, so if the storage delete fails the rows
             // remain. The cache is cleared because cached paths below it would otherwise still
@@ -537,6 +533,8 @@ namespace Connections
 
             await folder.DeleteAsync();
 
+            foreach (var child in _provider.Files.Where(p => p.DirectoryId == entity.Id).ToList())
+                _provider.Files.DeleteOnSubmit(child);
             _provider.Directorys.DeleteOnSubmit(entity);
             _provider.SubmitChanges();
             _dictionary.Clear();
