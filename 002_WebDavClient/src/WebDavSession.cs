@@ -153,7 +153,7 @@ namespace WebDavClient
                 url = url.Replace(@"\", @"/");
                 url = url.TrimEnd(new[] { '/' });
                 url = url.TrimStart(new[] { '/' });
-                url = Uri.EscapeUriString(url).Replace("#", "%23").Replace("?", "%3F");
+                url = this.EscapePathSegments(url);
             }
             return url;
         }
@@ -406,11 +406,8 @@ namespace WebDavClient
         {
             try
             {
-                // The source path is trimmed and escaped segment by segment, like the destination.
-                url = url.Replace(@"\", @"/");
-                url = url.TrimEnd(new[] { '/' });
-                url = url.TrimStart(new[] { '/' });
-                url = this.EscapePathSegments(url);
+                // The source path is trimmed and escaped like MoveAsync's.
+                url = this.NormalizePath(url);
                 destination = destination.Replace(@"\", @"/");
                 destination = destination.TrimEnd(new[] { '/' });
                 destination = destination.TrimStart(new[] { '/' });

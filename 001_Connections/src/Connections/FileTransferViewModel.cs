@@ -545,6 +545,11 @@ namespace Connections
 
             foreach (AlbumItem item in Items)
             {
+                // Cancellation is checked before each picture is opened. Once it is set, the
+                // remaining items are skipped.
+                if (cancellationTokenSource.IsCancellationRequested)
+                    break;
+
                 Picture picture = pictureAlbum.Pictures.Single(albumPicture => albumPicture.Name == item.Name);
                 Stream imageStream = picture.GetImage();
                 fileName = Path.GetFileName(picture.Name);
@@ -552,14 +557,6 @@ namespace Connections
                 if (string.IsNullOrEmpty(Path.GetExtension(fileName)))
                 {
                     fileName += ResourceStrings.GetString(14602);
-                }
-
-                // Cancellation is checked before each picture. Once it is set, the remaining items
-                // are skipped.
-                if (cancellationTokenSource.IsCancellationRequested)
-                {
-                    imageStream.Dispose();
-                    break;
                 }
 
                 // This runs on the UI thread. The lambda reads fileName and totalCopied when it
